@@ -1,0 +1,9 @@
+/// <summary>
+/// Requested is 0, so a default-initialized field reads as Requested.
+/// </summary>
+public enum AllyInvitationStatus
+{
+	Requested,
+	Confirmed,
+	Rejected
+}

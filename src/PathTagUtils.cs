@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds no members.
+/// </summary>
+[System.CLSCompliant(false)]
+public class PathTagUtils
+{
+}

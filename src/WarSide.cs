@@ -1,0 +1,8 @@
+/// <summary>
+/// Attacker is 0, the default value of an unset WarSide.
+/// </summary>
+public enum WarSide
+{
+	Attacker,
+	Defender
+}
