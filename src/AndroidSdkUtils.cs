@@ -12,8 +12,8 @@ public class AndroidSdkUtils
 
 		object[] args = new object[1];
 		AndroidCommonCallback callback = new AndroidCommonCallback (delegate(string data) {
-			VelrivioSceneManager.isRestartPreparing = true;
-			VelrivioSceneManager.restartGame ();
+			LomSceneManager.isRestartPreparing = true;
+			LomSceneManager.restartGame ();
 		});
 		args [0] = callback;
 
@@ -41,7 +41,7 @@ public class AndroidSdkUtils
 			
 			object[] args = new object[1];
 			AndroidCommonCallback callback = new AndroidCommonCallback (delegate(string data) {
-				VelrivioSceneManager.RunOnTheMainThread(Application.Quit);
+				LomSceneManager.RunOnTheMainThread(Application.Quit);
 			});
 			args [0] = callback;
 			
@@ -53,8 +53,8 @@ public class AndroidSdkUtils
 		   || GameUserSession.Instance.sessionUser.loginType == LoginType.Xiaomi) {
 			androidSdkExit ();
 		} else {
-			BaseSceneController currentController = VelrivioSceneManager.getCurrentController ();
-			VelrivioConfirm.Show (currentController, "退出游戏", "确定要退出游戏吗？", delegate(bool confirmed) { 
+			BaseSceneController currentController = LomSceneManager.getCurrentController ();
+			LomConfirm.Show (currentController, "退出游戏", "确定要退出游戏吗？", delegate(bool confirmed) { 
 				if (confirmed) {
 					androidSdkExit ();
 				}
@@ -88,7 +88,7 @@ public class AndroidSdkUtils
 		user.id = sessionUser.id;
 		user.apiId = sessionUser.apiId;
 		user.name = sessionUser.name;
-		user.zone = VelrivioWebHandler.velrivioEnv.name;
+		user.zone = LomWebHandler.lomEnv.name;
 		user.salary = sessionUser.salary;
 		user.guild = GameUserSession.Instance.guild;
 		object[] args = new object[1];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using WebSocketSharp;
@@ -24,6 +25,9 @@ public class BaseSceneController : MonoBehaviour
     private static readonly int TIME_OUT_MINUTES = 30;
 
     public ConcurrentDictionary<String, UnityEngine.Texture2D> textures = new ConcurrentDictionary<string, Texture2D>();
+
+    // Lets controllers write this.UiUtils.X(...) as well as UiUtils.X(...) (UiUtilsExtensions).
+    protected readonly UiUtils UiUtils = new UiUtils();
 
     int timeInSecond = 0;
     

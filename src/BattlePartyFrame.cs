@@ -332,7 +332,7 @@ public class BattlePartyFrame : ModifyableBehaviou
             new DelayModifier(1.0f)
         };
 
-        SequenceModifier sm = new SequenceModifier(id: null, subModifiers: modiferArr);
+        SequenceModifier sm = new SequenceModifier(null, null, modiferArr);
 
         // Top cards are CardAvatar, bottom cards CardFrame.
         ModifyableBehaviou mb = frame.GetComponent<CardAvatar>();
@@ -472,7 +472,7 @@ public class BattlePartyFrame : ModifyableBehaviou
             mm3
         };
 
-        SequenceModifier sm = new SequenceModifier(id: null, subModifiers: modiferArr);
+        SequenceModifier sm = new SequenceModifier(null, null, modiferArr);
 
         ModifyableBehaviou mb = cardContainer.GetComponent<ModifyableBehaviou>();
         mb.RegisterModifier(sm);
@@ -518,7 +518,7 @@ public class BattlePartyFrame : ModifyableBehaviou
         AlphaModifier am = new AlphaModifier(1.0f, 0.0f, 1.0f);
 
         IModifier[] modiferArr = { sm, am };
-        SequenceModifier sem = new SequenceModifier(id: null, subModifiers: modiferArr);
+        SequenceModifier sem = new SequenceModifier(null, null, modiferArr);
         sprite.GetComponent<ModifyableBehaviou>().RegisterModifier(sem);
     }
 
@@ -536,7 +536,7 @@ public class BattlePartyFrame : ModifyableBehaviou
         ScaleModifier sm4 = new ScaleModifier(1.4f * initScale, 1.0f * initScale, 0.25f);
 
         IModifier[] modiferArr = { sm1, sm2, sm3, sm4 };
-        SequenceModifier sem = new SequenceModifier(id: null, subModifiers: modiferArr);
+        SequenceModifier sem = new SequenceModifier(null, null, modiferArr);
         sprite.GetComponent<ModifyableBehaviou>().RegisterModifier(sem);
     }
 

@@ -563,7 +563,7 @@ public class BattleSceneController : BaseSceneController
 		{
 			foreach (RevivalRecord record in battleRecord.revivalRecords)
 			{
-				if (record.type == RevivalRecord.RevivalType.PreAttack)
+				if (record.type == RevivalRecord.RevivalType.AfterSkill)
 				{
 					revivalRecords.Add (record);
 				}
@@ -604,7 +604,7 @@ public class BattleSceneController : BaseSceneController
 								// Only PreAttack avoidances count here. The first match for a
 								// party stops the search, so each frame is added to
 								// avoidanceFrames at most once per operation.
-								if(record.type == AvoidanceType.PreAttack && record.partyNumber == applyParty.getParty().partyNumber)
+								if(record.type == AvoidanceType.Skill && record.partyNumber == applyParty.getParty().partyNumber)
 								{
 									getAvoid = true;
 									avoidanceFrames.Add(applyParty);

@@ -107,7 +107,7 @@ public class CardEvolutionSceneController : BaseSceneController {
     /// preview.
     /// </summary>
     public void onGridCardsChange (int changeIndex, Card card, GridChangeAction changeAction) {
-        if (changeAction == GridChangeAction.Input) {
+        if (changeAction == GridChangeAction.Add) {
             inGridCards[changeIndex] = card;
         } else {
             inGridCards[changeIndex] = null;
@@ -125,7 +125,7 @@ public class CardEvolutionSceneController : BaseSceneController {
 
         // The preview stats and cost show only once both slots are filled; any removal blanks all
         // three fields.
-        if (changeAction == GridChangeAction.Input) {
+        if (changeAction == GridChangeAction.Add) {
             EvoCardSlot slot = mainCardSlots[changeIndex];
             Card inputCard = slot.Card;
             int evoPercent = CardUtils.getEvoPercent (inputCard);

@@ -315,7 +315,7 @@ public class CardUtils
 		cards.Sort ((Card lhCard, Card rhCard) => {
 			int result = 0;
 			switch (sortField) {
-			case CardSortField.PRICE: {
+			case CardSortField.Price: {
 				result = lhCard.price - rhCard.price;
 				break;
 			}

@@ -47,7 +47,7 @@ public class ChatRoomEngine
 
 	private static void InitConnect ()
 	{
-		string url = string.Format ("{0}://{1}", "ws", VelrivioWebHandler.velrivioEnv.chat);
+		string url = string.Format ("{0}://{1}", "ws", LomWebHandler.lomEnv.chat);
         ws = new WebSocket(url);
 
         ws.OnMessage += (sender, e) =>
@@ -176,7 +176,7 @@ public class ChatRoomEngine
             smallChatRoom.display(chatMessage);
         }
 
-        SceneBreadcrumb sceneBreadcrumb = VelrivioSceneManager.GetCurrentBreadcrumb();
+        SceneBreadcrumb sceneBreadcrumb = LomSceneManager.GetCurrentBreadcrumb();
         // display if ChatSceneController has been diyplayed
         if (sceneBreadcrumb.SceneType == typeof(ChatSceneController))
         {

@@ -29,7 +29,7 @@ public class CommonFrameOptionBar : MonoBehaviour
 	}
 
 	//添加选项：选项名 选项宽度比（总宽度的百分比）
-	public void AddOption(String optionName, float optionWidthPercent)
+	public CommonFrameOptionBar AddOption(String optionName, float optionWidthPercent)
 	{
 		// allOptionWidth is zero only before the first option, so a divider is drawn between
 		// options but never before the first.
@@ -47,5 +47,6 @@ public class CommonFrameOptionBar : MonoBehaviour
 		Text optionNameText = UiUtils.createNormalText(this.gameObject, allOptionWidth+optionWidth*0.5f, optionBarHeight*0.5f, optionName);
 		optionNameText.color = new Color32(248, 181, 81, 255);//色值
 		allOptionWidth += optionWidth;
+		return this;
 	}
 }

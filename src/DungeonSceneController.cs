@@ -671,7 +671,7 @@ public class DungeonSceneController : BaseSceneController {
 
 			// This picks whose portrait opens the battle dialog, the player's or the enemy's,
 			// depending on the speaker side.
-			if (questResult.dialog.speaker == DialogSpeaker.LEFT) {
+			if (questResult.dialog.speaker == QuestDialogSpeaker.Me) {
 				sceneArgs.Add("id", GameUserSession.Instance.sessionUser.id);
 			} else {
 				sceneArgs.Add("id", questResult.enemy.id);

@@ -96,7 +96,7 @@ public class GearSprite : MonoBehaviour
                     // Your own gear, or gear whose candidate set has no local gear set, opens
                     // directly without a second request.
                     bool isSelf = userId == GameUserSession.Instance.sessionUser.id;
-                    string setName = gearDetails.gearCandidate.id;
+                    int setName = gearDetails.gearCandidate.id;
                     bool selected = GearSetDao.getGearSet(setName) != null;
 
                     // 自己的装备可以即可查看

@@ -37,7 +37,7 @@ public class GuildBuildingBuildSceneController : BaseSceneController
         foreach (GuildBuildingType building in System.Enum.GetValues(typeof (GuildBuildingType)))
         {
             // The guild hall is never offered here, nor are built or special types.
-            if (building == GuildBuildingType.GUILD_HALL) continue;
+            if (building == GuildBuildingType.NotSet) continue;
 
             GuildBuildingTypeAttributes attributes = GuildBuildingTypeAttributes.For( building );
 

@@ -84,7 +84,7 @@ public class GuildBuildingSceneController : BaseSceneController
         }
 
         bool isRuinsScene = false;
-        if (guildTown.specialBuildingType != GuildBuildingType.None)
+        if (guildTown.specialBuildingType != GuildBuildingType.NotSet)
         {
             UiUtils.SetAlpha(quitAndStartQuestButton.gameObject, 1);
             quitAndStartQuestButton.onClick.AddListener(delegate
@@ -166,7 +166,7 @@ public class GuildBuildingSceneController : BaseSceneController
         if (warInfo != null)
         {
             showWarInfo(warInfo);
-            if (warInfo.participantStatus == GuildTownWarInfo.ParticipantStatus.Unfinished)
+            if (warInfo.participantStatus == GuildTownWarInfo.ParticipantStatus.Pendding)
             {
                 // The join button takes the build button's slot; buildButtonY is raised after it,
                 // but the build button has already been placed by then.

@@ -183,7 +183,7 @@ public class LomTmxHandler
         // If the last two points coincide, the plain left end tag is kept unflipped.
         if (fromX != toX || fromY != toY)
         {
-            tag = isEventTile ? PathTags.QUEST_PATH_TAG_LEFT_EVENT_END : PathTags.QUEST_PATH_TAG_LEFT_END;
+            tag = isEventTile ? PathTags.QUEST_PATH_TAG_LEFT_TREASURE : PathTags.QUEST_PATH_TAG_LEFT_END;
             // 从左边或正上下方向到达时，标记需要水平翻转
             flip = fromX <= toX;
         }

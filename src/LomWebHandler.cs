@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 
 [CLSCompliantAttribute(false)]
@@ -416,7 +417,7 @@ public class LomWebHandler
                     Texture2D texture = www.texture;
                     // Re-checks the cache because another load may have added the same path while
                     // this one was waiting.
-                    textures.Add(filePath, texture);
+                    textures.TryAdd(filePath, texture);
                     listener(texture);
                 }
             }

@@ -97,7 +97,7 @@ public class MainSceneController : BaseSceneController
 
 		// Not-started and finished tasks open task guidance directly. Ended tasks fetch notices
 		// instead, and those notices only pop up when some are unread.
-		if (task.status == UserTaskStatus.NotStarted || task.status == UserTaskStatus.Finished)
+		if (task.status == UserTaskStatus.Ready || task.status == UserTaskStatus.Finished)
 		{
 			displayMessage();
 		}

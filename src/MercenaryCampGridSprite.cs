@@ -29,6 +29,7 @@ public class MercenaryCampGridSprite : MonoBehaviour
     /// </summary>
     public enum CampGridRefreshStatus
     {
+        None,    //未刷新
         Success, //刷新成功
         Ready,   //刷新处理中
         Error    //刷新失败

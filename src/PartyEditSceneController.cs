@@ -359,7 +359,7 @@ public class PartyEditSceneController : BaseSceneController
 				Vector2 backButtonLoc = UiUtils.GetPosition(backButton.gameObject);
 				UserGuideCircle circle = UserGuideCircle.Create(canvas.gameObject, backButtonLoc.x + 65, backButtonLoc.y + 66);
 				UiUtils.SetSizeDelta(circle.gameObject, new Vector2(125.4f, 113.4f));
-				circle.animationCircle();
+				circle.animationCircle(0.1f);
 				userGuideMask.TouchSprite = circle.gameObject;
 				// The drag hints are removed once the player is pointed at the back button.
 				UserGuideGlove.Create(canvas.gameObject, backButtonLoc.x + 30 + 72, backButtonLoc.y + 66 - 66.5f);

@@ -67,4 +67,10 @@ public class PathModifier : BaseModifier
 
 		sequenceModifier.OnUpdate ();
 	}
+
+	public override void Reset ()
+	{
+		sequenceModifier.Reset ();
+		finished = false;
+	}
 }

@@ -418,7 +418,7 @@ public class PlayerInfoSceneController : BaseSceneController
 			int point = gearEffect.point;
 			GearApplyParty applyParty = gearEffect.applyParty;
 
-			if (applyParty == GearApplyParty.All)
+			if (applyParty == GearApplyParty.Self)
 			{
 				switch (gearEffect.effectType)
 				{

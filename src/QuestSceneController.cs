@@ -932,7 +932,7 @@ public class QuestSceneController : BaseSceneController
                 iCallback();
             };
             param.Add("callback", callback);
-            if (questResult.dialog.speaker == DialogSpeaker.Sender)
+            if (questResult.dialog.speaker == QuestDialogSpeaker.Me)
             {
                 param.Add("id", GameUserSession.Instance.sessionUser.id);
             }
@@ -979,7 +979,7 @@ public class QuestSceneController : BaseSceneController
                 MusicManager.Instance.playMusic(MusicEnum.BIRD5);
                 iCallback();
             };
-            if (questResult.dialog.speaker == DialogSpeaker.Sender)
+            if (questResult.dialog.speaker == QuestDialogSpeaker.Me)
             {
                 Dictionary<string, object> param = new Dictionary<string, object>();
                 param.Add("questResult", questResult);

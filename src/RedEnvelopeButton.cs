@@ -47,15 +47,15 @@ public class RedEnvelopeButton : MonoBehaviour
                         break;
 
                     case 2:
-                        LomAlert.Show(controller, string.Format("您非公会:{0} 成员, 无法领取红包", session.guild.name));
+                        LomAlert.Show(controller, string.Format("您非公会:{0} 成员, 无法领取红包", session.guild.name), null);
                         break;
 
                     case 3:
-                        LomAlert.Show(controller, "您已经领取红包了");
+                        LomAlert.Show(controller, "您已经领取红包了", null);
                         break;
 
                     default:
-                        LomAlert.Show(controller, "手慢了");
+                        LomAlert.Show(controller, "手慢了", null);
                         break;
                 }
             });

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+/**
+ * 登录返回的数据
+ */
+[Serializable]
+public class GameUserSessionPack
+{
+	public int status;
+	public SessionUser user;
+	public List<CardTemplate> cardTemplates;
+}

@@ -1,0 +1,10 @@
+using System;
+
+/**
+ * 佣兵
+ */
+[Serializable]
+public class MercenaryCard
+{
+    public Card card;
+}

@@ -1,0 +1,11 @@
+using System;
+
+/**
+ * 玩家变量，键值对
+ */
+[Serializable]
+public class UserVar
+{
+    public string k;
+    public string v;
+}
