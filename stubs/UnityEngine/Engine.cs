@@ -323,9 +323,11 @@ namespace UnityEngine
             found = Search(name, baseType);
             if (found == null)
             {
-                foreach (var a in AppDomain.CurrentDomain.GetAssemblies().ToArray())
-                    foreach (var r in a.GetReferencedAssemblies())
-                        try { if (!AppDomain.CurrentDomain.GetAssemblies().Any(x => x.FullName == r.FullName)) Assembly.Load(r); } catch { }
+                // Not loaded yet: load the assemblies beside the program.
+                var loaded = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name).ToHashSet();
+                foreach (var f in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                    if (!loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(f)))
+                        try { Assembly.LoadFrom(f); } catch { }
                 found = Search(name, baseType);
             }
             return typeCache[(name, baseType)] = found;
@@ -407,7 +409,7 @@ namespace UnityEngine
                 bool engine = (t.Namespace ?? "").StartsWith("UnityEngine");
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }

@@ -30,6 +30,11 @@ namespace UnityEngine.StandIn
             Engine.LoadNow(firstSceneName, LoadSceneMode.Single);
         }
         public static void Frame() => Engine.Frame();
+        // Tells every behaviour that the application was paused or resumed (OnApplicationPause), as a device does.
+        public static void Pause(bool paused)
+        {
+            foreach (var c in Engine.components.ToArray()) if (!c.destroyed && c.awoken) Engine.Send(c, "OnApplicationPause", paused);
+        }
         // Runs frames for that many game seconds, about 60 a game second, sleeping so that game time follows real time × Speed.
         public static void Wait(float seconds)
         {
@@ -89,23 +94,24 @@ namespace UnityEngine.StandIn
             var parts = new List<string>();
             foreach (var c in g.comps.ToArray())
             {
-                if (!On(c) || !Counts(c)) continue;
+                if (c.destroyed || !(c is Selectable) && !On(c) || !Counts(c)) continue;
+                string off = c is Selectable sl && !(sl.enabled && sl.IsInteractable()) ? " disabled" : "";
                 switch (c)
                 {
                     case Button b:
                         { var lt = LabelText(g); if (lt != null) used.Add(lt); }
-                        parts.Add("[button " + Q(Label(g)) + (b.IsInteractable() ? "" : " disabled") + "]"); break;
+                        parts.Add("[button " + Q(Label(g)) + off + "]"); break;
                     case Toggle t:
                         { var lt = LabelText(g); if (lt != null) used.Add(lt); }
-                        parts.Add("[toggle " + Q(Label(g)) + (t.isOn ? " on" : " off") + (t.IsInteractable() ? "" : " disabled") + "]"); break;
+                        parts.Add("[toggle " + Q(Label(g)) + (t.isOn ? " on" : " off") + off + "]"); break;
                     case Dropdown d:
                         if (d.captionText != null) used.Add(d.captionText);
-                        parts.Add("[dropdown " + Q(d.captionText?.text ?? "") + " options: " + string.Join(" | ", d.options.Select(o => o.text)) + (d.IsInteractable() ? "" : " disabled") + "]"); break;
+                        parts.Add("[dropdown " + Q(d.captionText?.text ?? "") + " options: " + string.Join(" | ", d.options.Select(o => o.text)) + off + "]"); break;
                     case InputField f:
                         if (f.textComponent != null) used.Add(f.textComponent);
                         if (f.placeholder is Text ph) used.Add(ph);
                         var hint = f.text == "" && f.placeholder is Text p && p.text != "" ? " placeholder " + Q(p.text) : "";
-                        parts.Add("[input " + Q(f.text) + hint + (f.IsInteractable() ? "" : " disabled") + "]"); break;
+                        parts.Add("[input " + Q(f.text) + hint + off + "]"); break;
                     case Text t when t.text != "" && !used.Contains(t): parts.Add(Q(t.text)); break;
                     case Image i when i.sprite != null: parts.Add("image:" + i.sprite.name); break;
                     case RawImage ri when ri.texture != null: parts.Add("texture:" + ri.texture.name); break;
@@ -188,7 +194,7 @@ namespace UnityEngine.StandIn
                 if (t.go.comps.Any(c => c is T && On(c) && Counts(c))) return t.go;
             return null;
         }
-        static PointerEventData Pointer(GameObject at, Vector2 pos) => new PointerEventData(EventSystem.current)
+        static PointerEventData Pointer(GameObject at, Vector2 pos) => new PointerEventData(EventSystem.currentSystem)
         {
             position = pos, pressPosition = pos, button = PointerEventData.InputButton.Left, clickCount = 1, eligibleForClick = true,
             pointerEnter = at, pointerCurrentRaycast = new RaycastResult { gameObject = at, screenPosition = pos }, pointerPressRaycast = new RaycastResult { gameObject = at, screenPosition = pos }
@@ -216,40 +222,44 @@ namespace UnityEngine.StandIn
             }
             var ped = Pointer(g, g.transform.position);
             ped.pointerPress = clickObj ?? downObj;
+            var tg = clickObj?.comps.OfType<Toggle>().FirstOrDefault(t => !t.destroyed && Counts(t));
+            var done = (tg != null ? "toggled " : "clicked ") + PathOf(clickObj ?? downObj ?? upObj);
             if (downObj != null) ExecuteEvents.Execute<IPointerDownHandler>(downObj, ped, (h, d) => h.OnPointerDown((PointerEventData)d));
             if (upObj != null) ExecuteEvents.Execute<IPointerUpHandler>(upObj, ped, (h, d) => h.OnPointerUp((PointerEventData)d));
             if (clickObj != null) ExecuteEvents.Execute<IPointerClickHandler>(clickObj, ped, (h, d) => h.OnPointerClick((PointerEventData)d));
+            if (tg != null) done += tg.isOn ? " on" : " off";
             Settle();
-            var tg = clickObj?.comps.OfType<Toggle>().FirstOrDefault();
-            return tg != null ? "toggled " + PathOf(clickObj) + " " + (tg.isOn ? "on" : "off") : "clicked " + PathOf(clickObj ?? downObj ?? upObj);
+            return done;
         }
 
         static string Type(string field, string text)
         {
-            var g = Find(field, x => x.comps.Any(c => c is InputField && On(c)), x => x.comps.OfType<InputField>().Select(f => (f.placeholder as Text)?.text), "input field", out var err);
+            var g = Find(field, x => x.comps.Any(c => c is InputField && !c.destroyed && Counts(c)), x => x.comps.OfType<InputField>().Where(Counts).Select(f => (f.placeholder as Text)?.text), "input field", out var err);
             if (g == null) return err;
-            var f = g.comps.OfType<InputField>().First(c => On(c));
-            if (!f.IsInteractable() || f.readOnly) return "input field " + PathOf(g) + " is not interactable";
+            var f = g.comps.OfType<InputField>().First(c => !c.destroyed && Counts(c));
+            if (!f.enabled || !f.IsInteractable() || f.readOnly) return "input field " + PathOf(g) + " is not interactable";
             f.ActivateInputField();
             try { f.text = text; f.onEndEdit.Invoke(f.text); }
             catch (Exception e) { Debug.LogException(e); }
             f.DeactivateInputField();
+            var done = "typed into " + PathOf(g) + ": " + Q(f.text);
             Settle();
-            return "typed into " + PathOf(g) + ": " + Q(f.text);
+            return done;
         }
 
         static string Choose(string dropdown, string option)
         {
-            var g = Find(dropdown, x => x.comps.Any(c => c is Dropdown && On(c)), x => x.comps.OfType<Dropdown>().Select(d => d.captionText?.text), "dropdown", out var err);
+            var g = Find(dropdown, x => x.comps.Any(c => c is Dropdown && !c.destroyed && Counts(c)), x => x.comps.OfType<Dropdown>().Where(Counts).Select(d => d.captionText?.text), "dropdown", out var err);
             if (g == null) return err;
-            var d = g.comps.OfType<Dropdown>().First(c => On(c));
-            if (!d.IsInteractable()) return "dropdown " + PathOf(g) + " is not interactable";
+            var d = g.comps.OfType<Dropdown>().First(c => !c.destroyed && Counts(c));
+            if (!d.enabled || !d.IsInteractable()) return "dropdown " + PathOf(g) + " is not interactable";
             int i = d.options.FindIndex(o => o.text == option);
             if (i < 0) i = d.options.FindIndex(o => o.text != null && o.text.IndexOf(option, StringComparison.OrdinalIgnoreCase) >= 0);
             if (i < 0) return "dropdown " + PathOf(g) + " has no option '" + option + "' (options: " + string.Join(" | ", d.options.Select(o => o.text)) + ")";
+            var done = "chose " + Q(d.options[i].text) + " in " + PathOf(g);
             try { d.value = i; } catch (Exception e) { Debug.LogException(e); }
             Settle();
-            return "chose " + Q(d.options[i].text) + " in " + PathOf(g);
+            return done;
         }
 
         // Unity's order: begin drag (once the pointer has moved a little), drag, drop on the target, end drag.
@@ -264,6 +274,7 @@ namespace UnityEngine.StandIn
             var endObj = HandlerOf<IEndDragHandler>(a);
             if (beginObj == null && dragObj == null && endObj == null) return "nothing can be dragged at " + PathOf(a);
             Vector2 p0 = a.transform.position, p1 = b.transform.position;
+            string pa = PathOf(a), pb = PathOf(b);
             var dir = (p1 - p0).normalized;
             var ped = Pointer(a, p0);
             ped.pointerDrag = a;
@@ -281,11 +292,12 @@ namespace UnityEngine.StandIn
             ped.pointerEnter = b;
             ped.pointerCurrentRaycast = new RaycastResult { gameObject = b, screenPosition = p1 };
             var dropObj = HandlerOf<IDropHandler>(b);
+            var done = "dragged " + pa + " to " + pb + (dropObj != null ? " (dropped on " + PathOf(dropObj) + ")" : " (no drop target)");
             if (dropObj != null) ExecuteEvents.Execute<IDropHandler>(dropObj, ped, (h, d) => h.OnDrop((PointerEventData)d));
             ped.dragging = false;
             if (endObj != null) ExecuteEvents.Execute<IEndDragHandler>(endObj, ped, (h, d) => h.OnEndDrag((PointerEventData)d));
             Settle();
-            return "dragged " + PathOf(a) + " to " + PathOf(b) + (dropObj != null ? " (dropped on " + PathOf(dropObj) + ")" : " (no drop target)");
+            return done;
         }
     }
 }

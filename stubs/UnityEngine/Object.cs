@@ -238,6 +238,13 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
         // Called when the engine adds this component to a placeholder object: engine components make the parts an asset would hold.
         internal virtual void OnPlaceholder() { }
+        // A blank child part named n carrying T, on placeholder objects only (else null).
+        internal T Part<T>(string n) where T : Component
+        {
+            if (destroyed || !go.isPlaceholder) return null;
+            var g = Placeholders.NewObject(n, transform);
+            return typeof(T) == typeof(RectTransform) ? (T)(Component)g.transform : g.AddComponent<T>();
+        }
     }
 
     public class Behaviour : Component

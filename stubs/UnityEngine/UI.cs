@@ -128,6 +128,8 @@ namespace UnityEngine.UI
         public bool hasBorder => sprite != null && sprite.border.sqrMagnitude() > 0;
         public override Texture mainTexture => sprite?.texture;
         public override void SetNativeSize() { if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size; }
+        // A placeholder image holds nothing, so it starts empty (a progress bar in a scene starts so).
+        internal override void OnPlaceholder() { fill = 0; }
     }
     static class V4 { public static float sqrMagnitude(this Vector4 v) => v.x * v.x + v.y * v.y + v.z * v.z + v.w * v.w; }
 
@@ -245,7 +247,9 @@ namespace UnityEngine.UI
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         int val;
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public Text captionText { get; set; }
+        Text caption;
+        // On a placeholder the missing asset's parts are added blank when first asked for.
+        public Text captionText { get => caption ?? (caption = Part<Text>("Label")); set => caption = value; }
         public Image captionImage { get; set; }
         public Text itemText { get; set; }
         public Image itemImage { get; set; }
@@ -274,7 +278,6 @@ namespace UnityEngine.UI
         public void Show() => expanded = true;
         public void Hide() => expanded = false;
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) Show(); }
-        internal override void OnPlaceholder() { captionText = Placeholders.NewObject("Label", transform).AddComponent<Text>(); }
     }
 
     public class InputField : Selectable, IPointerClickHandler
@@ -288,8 +291,9 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         string textField = "";
         ContentType content;
-        public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
+        Text textComp; Graphic hint;
+        public Text textComponent { get => textComp ?? (textComp = Part<Text>("Text")); set => textComp = value; }
+        public Graphic placeholder { get => hint ?? (hint = Part<Text>("Placeholder")); set => hint = value; }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public OnValidateInput onValidateInput { get; set; }
@@ -358,11 +362,6 @@ namespace UnityEngine.UI
         public void DeactivateInputField() => isFocused = false;
         public void ForceLabelUpdate() { if (textComponent != null) textComponent.text = textField; }
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) ActivateInputField(); }
-        internal override void OnPlaceholder()
-        {
-            textComponent = Placeholders.NewObject("Text", transform).AddComponent<Text>();
-            placeholder = Placeholders.NewObject("Placeholder", transform).AddComponent<Text>();
-        }
     }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
@@ -371,7 +370,8 @@ namespace UnityEngine.UI
         public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 normalized = new Vector2(0, 1);
-        public RectTransform content { get; set; }
+        RectTransform contentRt;
+        public RectTransform content { get => contentRt ?? (contentRt = Part<RectTransform>("Content")); set => contentRt = value; }
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
@@ -401,7 +401,6 @@ namespace UnityEngine.UI
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData data) { }
         public void StopMovement() => velocity = Vector2.zero;
-        internal override void OnPlaceholder() { content = (RectTransform)Placeholders.NewObject("Content", transform).transform; }
     }
 
     public class Scrollbar : Selectable
