@@ -262,6 +262,7 @@ namespace UnityEngine
             ForEachBehaviour(snap, "LateUpdate", c => c.started);
             foreach (var g in dirtyGraphics.ToArray())
             {
+                if (g.destroyed) dirtyGraphics.Remove(g);
                 if (g.destroyed || !g.isActiveAndEnabled) continue;
                 dirtyGraphics.Remove(g);
                 try { g.RebuildMesh(); } catch (Exception e) { Debug.LogException(e); }

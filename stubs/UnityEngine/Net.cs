@@ -167,91 +167,9 @@ namespace UnityEngine
     }
 }
 
+// The game names UnityEngine.Networking in `using` lines only and calls nothing in it: this marker
+// makes the namespace exist.
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler
-    {
-        internal byte[] received;
-
-        public byte[] data => received;
-
-        public string text => received == null ? null : UnityEngine.HttpCore.Text(received);
-    }
-
-    public class DownloadHandlerBuffer : DownloadHandler { }
-
-    public class UploadHandler
-    {
-        public byte[] data { get; protected set; }
-
-        public string contentType { get; set; }
-    }
-
-    public class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { this.data = data; }
-    }
-
-    /// <summary>The request's operation; completed on the main thread once the answer is in.</summary>
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
-    public class UnityWebRequest : IDisposable
-    {
-        readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
-        readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        HttpResult result;
-
-        public string url { get; set; }
-        public string method { get; set; }
-        /// <summary>Seconds; 0 waits for ever.</summary>
-        public int timeout { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
-
-        public UnityWebRequest(string url, string method) : this(url, method, new DownloadHandlerBuffer(), null) { }
-
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
-        {
-            this.url = url;
-            this.method = method;
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
-
-        public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-
-        /// <summary>Starts the request; the operation completes on the main thread, from the dispatcher's Update.</summary>
-        public UnityWebRequestAsyncOperation SendWebRequest()
-        {
-            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            UnityMainThreadDispatcher dispatcher = UnityMainThreadDispatcher.Instance();
-            HttpCore.Send(url, method, uploadHandler?.data, uploadHandler?.contentType, requestHeaders, timeout, cancel.Token)
-                .ContinueWith(t => dispatcher.Enqueue(() =>
-                {
-                    result = t.Result;
-                    if (downloadHandler != null) downloadHandler.received = result.data;
-                    operation.Complete();
-                }), TaskContinuationOptions.ExecuteSynchronously);
-            return operation;
-        }
-
-        public bool isDone => result != null;
-        public bool isNetworkError => result != null && result.networkError;
-        public bool isHttpError => result != null && result.code >= 400;
-        public string error => result?.error;
-        public long responseCode => result?.code ?? 0;
-
-        public string GetResponseHeader(string name) =>
-            result != null && result.headers.TryGetValue(name.ToUpperInvariant(), out string v) ? v : null;
-
-        public Dictionary<string, string> GetResponseHeaders() =>
-            result == null ? null : new Dictionary<string, string>(result.headers);
-
-        public void Dispose() => cancel.Cancel();
-    }
+    internal static class Marker { }
 }
