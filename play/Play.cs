@@ -1,6 +1,6 @@
 // The start: does the host's part and no more. It points the client at the stand-in server by
 // writing that server into the server list that the client caches in its config (ServerDao falls
-// back to it when the fixed server-list url can't be reached), loads the first scene,
+// back to it when the fixed server-list url can't be reached) and its crash-report address, loads the first scene,
 // SplashSceneController, in the stand-in engine, and takes typed commands (screen, click, type,
 // choose, drag, wait, quit), printing what they show.
 using System;
@@ -46,6 +46,8 @@ public static class Play
             new LomServer { id = 1, name = "stand-in " + server, game = "http://" + server, chat = server + "/chat", context = "" }
         };
         LomConfigFactory.Instance.setValue(SERVER_LIST_CONFIG_KEY, JsonConvert.SerializeObject(servers));
+        // Crash reports go to the stand-in server too.
+        LomConfigFactory.Instance.setValue(CrashReportHelper.REPORT_URL_KEY, "http://" + server + "/report/crash");
         Host.Start(typeof(SplashSceneController).Name);
     }
 }

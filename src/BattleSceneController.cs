@@ -618,11 +618,9 @@ public class BattleSceneController : BaseSceneController
 						{
 							// Protection and gear protection are percentages applied one after the
 							// other to the negative change. Example: defence 100, change -200,
-							// protection 20 gives 100 - 160 = -60. Gear 10 then gives -60 * 90 /
-							// 100 = -54, so defence becomes 0 and HP drops by 54. Integer division
-							// truncates toward zero.
-							int tempDefenceValue = applyParty.getDefence () + changePoint * (100 - applyParty.getProtection ()) / 100;
-							tempDefenceValue = tempDefenceValue * (100 - applyParty.getGearProtection ()) / 100;
+							// protection 20 gives -160, gear 10 then -144, so defence becomes 0 and
+							// HP drops by 44. Integer division truncates toward zero.
+							int tempDefenceValue = applyParty.getDefence () + changePoint * (100 - applyParty.getProtection ()) / 100 * (100 - applyParty.getGearProtection ()) / 100;
 							if (tempDefenceValue > 0)
 							{
 								applyParty.setDefence (tempDefenceValue);

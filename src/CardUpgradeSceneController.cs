@@ -363,6 +363,7 @@ public class CardUpgradeSceneController : BaseSceneController
                    lvText.text = string.Empty;
                    hpText.text = string.Empty;
                    atkText.text = string.Empty;
+                   costText.text = string.Empty;
                }
                else
                {

@@ -50,6 +50,8 @@ public class ChatSceneController : BaseSceneController
             }
         );
 
+        // The prefab sends the typed line with the send button.
+        sendButton.onClick.AddListener(sendDown);
         inputField.onEndEdit.AddListener(OnEndEdit);
         // Registering here lets the engine deliver new messages through display().
         ChatRoomEngine.chatSceneController = this;

@@ -12,6 +12,11 @@ using System;
 public class CrashReportHelper : MonoBehaviour
 {
 
+    /// <summary>
+    /// Config key of the upload address (LomConfigFactory); unset, reports go to the report server.
+    /// </summary>
+    public static readonly string REPORT_URL_KEY = "crashReportUrl";
+
     private string outpath;
 
     private BaseSceneController controller;
@@ -30,6 +35,7 @@ public class CrashReportHelper : MonoBehaviour
                 {
                     GameObject singletonGameObject = new GameObject("_LogManager_");
                     instance = singletonGameObject.AddComponent<CrashReportHelper>();
+                    DontDestroyOnLoad(singletonGameObject);
                 }
             }
         }
@@ -54,7 +60,7 @@ public class CrashReportHelper : MonoBehaviour
             {
                 string log = sr.ReadToEnd();
                 WebRQ webRQ = new WebRQ();
-                webRQ.Url = "http://reports.example:8080/report/crash";
+                webRQ.Url = LomConfigFactory.Instance.getValue(REPORT_URL_KEY, "http://reports.example:8080/report/crash");
                 webRQ.UseAbsoluteUrl = true;
                 webRQ.Method = WebRQ.HttpMethod.Post;
                 Dictionary<string, object> rqParams = new Dictionary<string, object>();

@@ -80,7 +80,7 @@ public class DungeonSceneController : BaseSceneController {
 
 		string redEnvelopeIdRQ = webResults["checkRedEnvelope"];
 		var redEnvelopeIdRS = JsonConvert.DeserializeObject<LomResponse<int>>(redEnvelopeIdRQ);
-		if (dungeonStoryRS.status == 0) {
+		if (redEnvelopeIdRS.status == 0) {
 			session.redEnvelopeId = redEnvelopeIdRS.data;
 		} else {
 			session.redEnvelopeId = 0;
@@ -105,6 +105,7 @@ public class DungeonSceneController : BaseSceneController {
 		createExit();
 		initCancelButton();
 		initResultHandlers();
+		townButton.onClick.AddListener(BackToQuest);
 
 		// Player
 		player = Player.Create(scrollPanel);

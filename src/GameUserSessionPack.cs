@@ -9,5 +9,6 @@ public class GameUserSessionPack
 {
 	public int status;
 	public SessionUser user;
+	public UserBanInfo userBanInfo;
 	public List<CardTemplate> cardTemplates;
 }

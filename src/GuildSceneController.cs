@@ -123,6 +123,8 @@ public class GuildSceneController : BaseSceneController
 		if (session.guild != null) {
 			guildTownButton.interactable = true;
 			UiUtils.SetAlpha (guildTownButton.gameObject, 1);
+			// Rebuilt after found and quit too: one listener, or a tap would push the town twice.
+			guildTownButton.onClick.RemoveAllListeners ();
 			guildTownButton.onClick.AddListener (delegate {
 				SoundManager.Instance.play (SoundEnum.BUTTON_CLICK);
 				LomSceneManager.pushScene (this, typeof(GuildBuildingSceneController));
@@ -493,7 +495,7 @@ public class GuildSceneController : BaseSceneController
 						return;
 					}
 					// A locked arena entry can never be changed from here. arenaUser is non-null
-					// only for members who were in guild.arenaUsers when the page was built.
+					// for members in guild.arenaUsers when the page was built or added on it since.
 					if (arenaUser != null && arenaUser.locked) {
 						// Passing !checkbox.isOn flips the box back to the state it had before the
 						// click. The flag stops this revert from re-entering the handler.
@@ -518,6 +520,8 @@ public class GuildSceneController : BaseSceneController
 											GuildArenaUser newArenaUser = new GuildArenaUser ();
 											newArenaUser.id = member.id;
 											guild.arenaUsers.Add (newArenaUser);
+											// The row now has its entry, for the lock check and a later lock report.
+											arenaUser = newArenaUser;
 
 											// The cost is taken from the local storeroom copy only
 											// after the server accepts. Later prechecks on this
@@ -916,8 +920,7 @@ public class GuildSceneController : BaseSceneController
 	}
 
 	/// <summary>
-	/// Subtracts one lot from the stock of the given type and returns what is left. The result is 0
-	/// for types that have no case here.
+	/// Subtracts one lot from the stock of the given type and returns what is left.
 	/// </summary>
 	private int updateItemAmount (GuildStoreroom guildStoreroom, int itemBidType, int itemBidSize)
 	{
@@ -931,6 +934,10 @@ public class GuildSceneController : BaseSceneController
 		case Bid.BidItemType.Stamina:
 			guildStoreroom.stamina -= itemBidSize;
 			newAmount = guildStoreroom.stamina;
+			break;
+		case Bid.BidItemType.CoinBag:
+			guildStoreroom.coin -= itemBidSize;
+			newAmount = guildStoreroom.coin;
 			break;
 		case Bid.BidItemType.SummonCharm:
 			guildStoreroom.summonCharm -= itemBidSize;

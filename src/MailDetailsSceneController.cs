@@ -88,7 +88,7 @@ public class MailDetailsSceneController : BaseSceneController
 
         this.recipientText.text = string.Format("来自：{0}", this.mailJson.sender.name);
         DateTime time = DateUtils.FromUnixTime(this.mailJson.date);
-        this.dateText.text = string.Format("来自：{0}", time.ToString("yyyy/MM/dd HH:mm:ss"));
+        this.dateText.text = string.Format("日期：{0}", time.ToString("yyyy/MM/dd HH:mm:ss"));
         this.subjectText.text = string.Format("主题：{0}", this.mailJson.subject);
 
         this.closeButton.onClick.AddListener(() =>

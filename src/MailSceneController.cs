@@ -120,6 +120,10 @@ public class MailSceneController : BaseSceneController {
 		rewardMailCountText.fontSize = 26;
 		UpdateMailUnreadCount (MailJson.MailType.Reward, 0);
 
+		// The four tabs share one toggle group, as in the prefab.
+		ToggleGroup mailTabGroup = gameObject.AddComponent<ToggleGroup>();
+		itemSystemMail.group = itemGuildMail.group = itemBidMail.group = itemRewardMail.group = mailTabGroup;
+
 		// Must come after all four listeners and count labels exist, since the switch handler
 		// reads the buttons and the counts.
 		itemSystemMail.isOn = true;

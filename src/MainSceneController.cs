@@ -27,6 +27,7 @@ public class MainSceneController : BaseSceneController
     SessionUser sessionUser;
     bool userGuideStarted = false;
     UserGuideMask userGuideMask;
+    CommonStick staminBar;
     public RechargeButton rechargeSprite;
 
     void Start()
@@ -70,7 +71,7 @@ public class MainSceneController : BaseSceneController
 
         int staminaMax = UserVarDao.getInt(QuestConstants.STAMINA_LIMIT);
 
-        CommonStick staminBar = CommonStick.Create(staminaBox, 91, 17, staminaMax, CommonStick.CommonStickType.MainStamina);
+        staminBar = CommonStick.Create(staminaBox, 91, 17, staminaMax, CommonStick.CommonStickType.MainStamina);
         RectTransform staminaBarRT = staminBar.GetComponent<RectTransform>();
         staminaBarRT.localScale = new Vector3(0.75f, 0.55f, 1f);
         UiUtils.SetScale(staminBar.valueText.gameObject, 1.5f);
@@ -455,8 +456,8 @@ public class MainSceneController : BaseSceneController
                         break;
                     case RewardItem.ArenaRewardItemType.CoinBag:
                         break;
-                    // Only diamonds update a visible counter here. Tickets, cards and coin bags
-                    // are not added to the local session.
+                    // Diamonds and stamina update a visible counter here. Tickets, cards and coin
+                    // bags are not added to the local session.
                     case RewardItem.ArenaRewardItemType.Diamond:
                         userProperties.diamond += item.amount;
                         rechargeSprite.refreshDiamond();
@@ -469,6 +470,7 @@ public class MainSceneController : BaseSceneController
                         break;
                     case RewardItem.ArenaRewardItemType.Stamina:
                         userProperties.stamina += item.amount;
+                        staminBar.setValue(userProperties.stamina);
                         break;
                     case RewardItem.ArenaRewardItemType.SummonCharm:
                         userProperties.summonCharm += item.amount;

@@ -175,6 +175,7 @@ public class PartyEditSceneController : BaseSceneController
 		// Setting isOn after the listeners are added fires the first listener and lays the frames
 		// out.
 		toggle1.isOn = true;
+		backButton.onClick.AddListener(() => SceneBackButtonClick());
 		CreateNonPartyCards();
 		startUserGuideIfApplicable();
 	}

@@ -110,6 +110,7 @@ public class PartySceneController : BaseSceneController
 			SoundManager.Instance.play(SoundEnum.BUTTON_CLICK);
 			LomSceneManager.pushScene(this, typeof(CardUpgradeSceneController));
 		});
+		backButton.onClick.AddListener(() => SceneBackButtonClick());
 
 		startUserGuideIfApplicable();
 	}

@@ -741,9 +741,9 @@ public class QuestSceneController : BaseSceneController
                     } else
                     {
                         // This is the index where the just-finished leg began; on failure the hero
-                        // is put back there. Example: with an interval of 5 and waypoint 9, the
-                        // start is 9 - 4 = 5.
-                        int startTileIndex = waypointIndex > pathIntervalSize - 1 ? waypointIndex - (pathIntervalSize - 1) : 0;
+                        // is put back there. Example: with an interval of 5 and waypoint 9 (or 6,
+                        // the end of a shorter last leg), the start is 5.
+                        int startTileIndex = waypointIndex - waypointIndex % pathIntervalSize;
                         Vector2 playerBack = pathGo.GetWaypoint(startTileIndex);
                         handleResult(playerBack.x, playerBack.y, questResult, () =>
                         {

@@ -183,7 +183,7 @@ public class RechargeSceneController : BaseSceneController {
 		// Fires every 2 seconds until removed; isRefreshing skips a tick while a request is still
 		// in flight, so requests never overlap.
 		TimerHandler timer = new TimerHandler(2, delegate(TimerHandler pTimerHandler, int seconds) {
-			
+			pTimerHandler.Reset();
 			if (!isRefreshing) {
 				isRefreshing = true;
 				

@@ -139,6 +139,11 @@ public class ScrollZone : MonoBehaviour
 		boardRect.pivot=new Vector2(0.5f,1f);
 		boardRect.anchorMin=new Vector2(0f,1f);
 		boardRect.anchorMax=new Vector2(1f,1f);
+
+		// The prefab's ScrollRect scrolls the board and reports each move to onScroll.
+		ScrollRect scrollRect = GetComponent<ScrollRect>();
+		scrollRect.content = boardRect;
+		scrollRect.onValueChanged.AddListener(delegate { onScroll(); });
 	}
 
 	public void setupPagination(String url, ScrollZoneListProjection scrollZoneListProjection)

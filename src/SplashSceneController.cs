@@ -31,6 +31,8 @@ public class SplashSceneController : BaseSceneController
         LomConfigFactory.Instance.init();
         LomSceneManager.init();
 
+        // Error logs are recorded from here on; those of an earlier launch are sent first.
+        CrashReportHelper.GetInstance(this).report((crashReportRs) =>
         ServerUtils.init(this, (servers) =>
         {
             List<String> names = new List<string>();
@@ -41,7 +43,7 @@ public class SplashSceneController : BaseSceneController
 
             dropdown.AddOptions(names);
             enterButton.interactable = true;
-        });
+        }));
 
         if (Application.platform == RuntimePlatform.Android) {
             AndroidSdkUtils.init();

@@ -70,6 +70,7 @@ public class UserDao
                 sessionUser.zoneId = LomWebHandler.lomEnv.id;
                 sessionUser.zone = LomWebHandler.lomEnv.name;
                 GameUserSession.Instance.sessionUser = sessionUser;
+                GameUserSession.Instance.userBanInfo = gameUserSessionPack.userBanInfo;
 
                 if (sessionUser.loginType == LoginType.HuaWei)
                 {

@@ -48,7 +48,9 @@ public static class Game
         Run("click confirmButton");
         WaitFor("options: stand-in");
         Run("click enterButton");
-        return WaitFor("== MainSceneController");
+        WaitFor("== MainSceneController");
+        // the main screen's Start has run once its stamina bar shows
+        return WaitFor("CommonStick(Clone)/valueText");
     }
 
     public static string Run(string command)

@@ -13,7 +13,7 @@ public class StartTests
         // the unread-mail count from /mail/unread-size, and the small chat room's history
         Assert.Contains("mail_red_spot", screen);
         Assert.Contains("\"5\"", screen);
-        Assert.Contains("Alice", screen);
+        Assert.Contains("Alice", Game.WaitFor("Alice"));
         // task status End: the unread notice opens over the main screen
         Assert.Contains("== NoticeSceneController", Game.WaitFor("冬季版本更新公告"));
     }

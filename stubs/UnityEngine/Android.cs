@@ -1,7 +1,23 @@
 // Stand-in for the Unity engine: the Android Java bridge. There is no Java VM on this player:
-// calls into Java do nothing and answer default values (these branches run only on Android).
+// calls into Java do nothing and answer default values (these branches run only on Android, see
+// Host.Platform); the static calls made through AndroidJNI are kept in StandIn.AndroidLog, with
+// their arguments, so a test can see them and answer a callback proxy as the SDK would.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+
+namespace UnityEngine.StandIn
+{
+    public static class AndroidLog
+    {
+        /// <summary>One entry per AndroidJNI.CallStaticVoidMethod: "class.method" and its arguments.</summary>
+        public static readonly List<(string method, object[] args)> Calls = new List<(string, object[])>();
+        // What the IntPtr handles of FindClass, GetStaticMethodID and CreateJNIArgArray stand for.
+        internal static readonly List<object> handles = new List<object> { null };
+        internal static IntPtr Handle(object o) { lock (handles) { handles.Add(o); return (IntPtr)(handles.Count - 1); } }
+        internal static object Of(IntPtr p) { lock (handles) return handles[(int)p]; }
+    }
+}
 
 namespace UnityEngine
 {
@@ -50,16 +66,19 @@ namespace UnityEngine
 
     public static class AndroidJNI
     {
-        public static IntPtr FindClass(string name) => IntPtr.Zero;
+        public static IntPtr FindClass(string name) => StandIn.AndroidLog.Handle(name);
 
-        public static IntPtr GetStaticMethodID(IntPtr clazz, string name, string sig) => IntPtr.Zero;
+        public static IntPtr GetStaticMethodID(IntPtr clazz, string name, string sig) => StandIn.AndroidLog.Handle(StandIn.AndroidLog.Of(clazz) + "." + name);
 
-        public static void CallStaticVoidMethod(IntPtr clazz, IntPtr methodID, jvalue[] args) { }
+        public static void CallStaticVoidMethod(IntPtr clazz, IntPtr methodID, jvalue[] args)
+        {
+            lock (StandIn.AndroidLog.Calls) StandIn.AndroidLog.Calls.Add(((string)StandIn.AndroidLog.Of(methodID), Array.ConvertAll(args, a => StandIn.AndroidLog.Of(a.l))));
+        }
     }
 
     public static class AndroidJNIHelper
     {
-        /// <summary>One value per argument; with no VM every Java reference stays null.</summary>
-        public static jvalue[] CreateJNIArgArray(object[] args) => new jvalue[args.Length];
+        /// <summary>One value per argument, a handle that AndroidJNI's stand-in resolves back to the argument.</summary>
+        public static jvalue[] CreateJNIArgArray(object[] args) => Array.ConvertAll(args, a => new jvalue { l = StandIn.AndroidLog.Handle(a) });
     }
 }

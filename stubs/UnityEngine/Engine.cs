@@ -75,7 +75,8 @@ namespace UnityEngine
         {
             if (Object.Dead(go)) return null;
             if (typeof(Transform).IsAssignableFrom(type))
-                return type == typeof(RectTransform) && !(go.transform is RectTransform) ? ReplaceTransform(go) : null;
+                // A placeholder stands for an asset that may hold a plain Transform: adding a RectTransform gives its own.
+                return type == typeof(RectTransform) && (!(go.transform is RectTransform) || go.isPlaceholder) ? ReplaceTransform(go) : null;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("AddComponent: cannot add " + type.Name); return null; }
             if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) || type == typeof(Canvas) || type == typeof(CanvasRenderer)) ReplaceTransform(go);
             var c = (Component)Activator.CreateInstance(type, true);

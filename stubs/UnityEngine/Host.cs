@@ -19,6 +19,8 @@ namespace UnityEngine.StandIn
         // Game time runs at real time times Speed.
         public static float Speed { get => speed; set { Time.Rebase(speed); speed = value; } }
         public static bool Quitted => Application.quitRequested;
+        // Set by a test to run the game as on that device (Application.platform); null is this desktop player.
+        public static RuntimePlatform? Platform { get; set; }
         // Errors and exceptions logged since Start.
         public static IReadOnlyList<string> Errors { get { lock (Debug.errors) return Debug.errors.ToArray(); } }
 
@@ -30,6 +32,8 @@ namespace UnityEngine.StandIn
             Engine.LoadNow(firstSceneName, LoadSceneMode.Single);
         }
         public static void Frame() => Engine.Frame();
+        // Presses a key (e.g. the Android back key, Escape) for the next frame.
+        public static void PressKey(KeyCode key) { Input.PressKey(key); Settle(); }
         // Tells every behaviour that the application was paused or resumed (OnApplicationPause), as a device does.
         public static void Pause(bool paused)
         {
@@ -83,6 +87,7 @@ namespace UnityEngine.StandIn
                 case Toggle t: return t.onValueChanged.Count > 0 || t.group != null;
                 case InputField f: return f.onEndEdit.Count + f.onValueChanged.Count > 0;
                 case Dropdown d: return d.options.Count > 0 || d.onValueChanged.Count > 0;
+                case ScrollRect s: return s.onValueChanged.Count > 0;
                 default: return true;
             }
         }

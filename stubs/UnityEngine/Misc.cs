@@ -27,7 +27,7 @@ namespace UnityEngine
             logMessageReceivedThreaded?.Invoke(msg, stack, type);
         }
 
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => StandIn.Host.Platform ?? (OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer);
         // The folder named by the environment variable LOM_DATA_PATH (read on each access), else lom-data in the temp folder.
         public static string persistentDataPath
         {
@@ -418,7 +418,7 @@ namespace UnityEngine
         void Rec(string what) => calls.Add(what);
         public void SetTrigger(string name) { Rec("SetTrigger " + name); parameters[name] = true; }
         public void SetTrigger(int id) => SetTrigger(id.ToString());
-        public void ResetTrigger(string name) { Rec("ResetTrigger " + name); parameters.Remove(name); }
+        public void ResetTrigger(string name) { Rec("ResetTrigger " + name); parameters.Remove(name ?? ""); }
         public void ResetTrigger(int id) => ResetTrigger(id.ToString());
         public void SetBool(string name, bool value) { Rec("SetBool " + name + " " + value); parameters[name] = value; }
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;

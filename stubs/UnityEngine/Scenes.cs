@@ -194,6 +194,7 @@ namespace UnityEngine
             var c = Engine.AddComponent(go, t, false);
             if (c == null) return null;
             c.OnPlaceholder();
+            MissingAssets.FirstChild(c, depth);
             Fill(c, depth);
             return c;
         }
@@ -240,11 +241,13 @@ namespace UnityEngine
         // Fills the serialized fields of an engine-made component with placeholders for the missing asset's contents.
         static void Fill(Component c, int depth)
         {
+            var laidOut = new List<FieldInfo>();
             foreach (var f in SerializedFields(c.GetType()))
             {
                 var ft = f.FieldType;
                 var cur = f.GetValue(c);
                 if (cur != null && !(cur is Object o && !o)) continue;
+                if (MissingAssets.Has(c, f)) { laidOut.Add(f); continue; }
                 object v = null;
                 if (ft == typeof(GameObject)) v = NewObject(f.Name, c.transform);
                 else if (typeof(Transform).IsAssignableFrom(ft)) v = NewObject(f.Name, c.transform).transform;
@@ -258,14 +261,21 @@ namespace UnityEngine
                 else if (ft == typeof(string)) v = "";
                 if (v != null) f.SetValue(c, v);
             }
+            // After the other fields, so that what these bring can refer to them.
+            foreach (var f in laidOut) f.SetValue(c, MissingAssets.Field(c, f, depth));
         }
 
-        // A component field refers to one on the object or an ancestor, or to a loaded scene's controller, where one fits;
+        // A component field refers to one on the object or an ancestor, or to what a component on the root holds in a field
+        // of the same name (as a scene wires one object to several), or to a loaded scene's controller, where one fits;
         // otherwise it gets a child named after the field that carries it.
         static Component Part(Component owner, string name, Type ft, int depth)
         {
             for (var t = owner.transform; t != null; t = t.parentT)
                 foreach (var x in t.go.comps) if (ft.IsInstanceOfType(x)) return x;
+            var root = owner.transform;
+            while (root.parentT != null) root = root.parentT;
+            foreach (var x in root.go.comps)
+                if (x != owner && x.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(x) is Component rc && rc && ft.IsInstanceOfType(rc)) return rc;
             foreach (var s in Enumerable.Reverse(Engine.scenes))
                 if (ft.IsInstanceOfType(s.controller) && s.controller) return s.controller;
             var ct = Concrete(ft);

@@ -1,0 +1,138 @@
+// Stand-in for the Unity engine: what the game's missing scene and prefab files hold that the code relies
+// on without making it itself (objects that carry drag and drop handlers, slot arrays, where they sit).
+// The engine applies it while it builds placeholders (Placeholders.AddFilled).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class MissingAssets
+    {
+        // "Type.field": the path from the component's object to the field's object, each part "name" or
+        // "name:Component,Component" (added to that object); a last part "name*N" makes a list or array
+        // of N objects name1..nameN, and settings may follow the path (see Set); an empty path takes the
+        // component from the object or an ancestor, or leaves the field empty; "name@x,y" sits at that
+        // local position (other objects made here at their parent's origin); "name@screen" is an area
+        // that covers the whole screen (a collider that every point hits, as the map scenes' touch
+        // area). "Type": the first child of the object carrying that component.
+        static readonly Dictionary<string, string> layout = new Dictionary<string, string>
+        {
+            ["PartySceneController.partyFrameGrid1"] = "canvas:PartyFrameChangeHandler/partyFrameSlot1:PartyFrameSlot/partyFrameGrid1:PartyFrameDragHandler,CanvasGroup",
+            ["PartySceneController.partyFrameGrid2"] = "canvas/partyFrameSlot2:PartyFrameSlot/partyFrameGrid2:PartyFrameDragHandler,CanvasGroup",
+            ["PartySceneController.partyFrameGrid3"] = "canvas/partyFrameSlot3:PartyFrameSlot/partyFrameGrid3:PartyFrameDragHandler,CanvasGroup",
+            ["PartyEditSceneController.frame1"] = "canvas@0,0/frame1",
+            ["PartyEditSceneController.frame2"] = "canvas/frame2",
+            ["PartyEditSceneController.frame3"] = "canvas/frame3",
+            ["PartyEditSceneController.scrollZone"] = "canvas/scrollZone@850,320",
+            ["PartyEditSceneController.partyCardSlots1"] = "canvas/frame1/partyCardSlot*4",
+            ["PartyEditSceneController.partyCardSlots2"] = "canvas/frame2/partyCardSlot*4",
+            ["PartyEditSceneController.partyCardSlots3"] = "canvas/frame3/partyCardSlot*4",
+            ["PartyEditSceneController.partyHpTexts"] = "canvas/partyHpText*3",
+            ["PartyEditSceneController.partyAtkTexts"] = "canvas/partyAtkText*3",
+            ["CardEvolutionSceneController.frame"] = "canvas@0,0/frame",
+            ["CardEvolutionSceneController.scrollZone"] = "canvas/scrollZone@850,320",
+            ["CardEvolutionSceneController.mainCardSlots"] = "canvas:EvoCardChangeHandler/frame/mainCardSlot*2 tag=Player slotNum=1",
+            ["CardUpgradeSceneController.frame"] = "canvas@0,0/frame",
+            ["CardUpgradeSceneController.scrollZone"] = "canvas/scrollZone@850,320",
+            ["CardUpgradeSceneController.slotPanel"] = "canvas/slotPanel",
+            ["CardUpgradeSceneController.mainCardSlot"] = "canvas:UpgradeCardChangeHandler/frame/mainCardSlot@250,320 tag=Player slotNum=1",
+            ["CardUpgradeSceneController.supportCardSlots"] = "canvas/slotPanel/supportCardSlot*6 tag=Player slotNum=2",
+            ["ArenaSceneController.battleFrames"] = "battleFrame*3",
+            ["ArenaSceneController.nameTexts"] = "nameText*3",
+            ["ArenaSceneController.fightButtons"] = "fightButton*3",
+            ["CardInfoSceneController.lockButton"] = "lockButton interactable=false",
+            ["CardInfoSceneController.unlockButton"] = "unlockButton interactable=false",
+            ["CardInfoSceneController.depositButton"] = "depositButton interactable=false",
+            ["QuestSceneController.screenArea"] = "screenArea@screen",
+            ["DungeonSceneController.screenArea"] = "screenArea@screen",
+            ["ScrollZone.scrollPanel"] = "scrollPanel",
+            ["PartyCardSlot.scrollRect"] = "",
+            ["PartyCardSlot.gridCover"] = "",
+            ["PartyCardSlot.partyCardChangeHandler"] = "",
+            ["EvoCardSlot.scrollRect"] = "",
+            ["EvoCardSlot.cardChangeHandler"] = "",
+            ["UpgradeCardSlot.scrollRect"] = "",
+            ["UpgradeCardSlot.cardChangeHandler"] = "",
+            ["PartyCardSlot"] = "grid:PartyCardDragHandler,CanvasGroup",
+            ["EvoCardSlot"] = "grid:EvoCardDragHandler,CanvasGroup",
+            ["UpgradeCardSlot"] = "grid:UpgradeCardDragHandler,CanvasGroup",
+        };
+
+        // Makes the first child that the asset gives an object carrying c.
+        internal static void FirstChild(Component c, int depth)
+        {
+            if (layout.TryGetValue(c.GetType().Name, out var path)) Walk(c.transform, path, depth);
+        }
+
+        internal static bool Has(Component c, FieldInfo f) => layout.ContainsKey(c.GetType().Name + "." + f.Name);
+
+        // The field's value as the asset lays it out.
+        internal static object Field(Component c, FieldInfo f, int depth)
+        {
+            var settings = layout[c.GetType().Name + "." + f.Name].Split(' ');
+            var path = settings[0];
+            if (path == "")
+            {
+                for (var t = c.transform; t != null; t = t.parentT)
+                    foreach (var x in t.go.comps) if (f.FieldType.IsInstanceOfType(x)) return x;
+                return null;
+            }
+            int star = path.LastIndexOf('*');
+            if (star < 0) return Set(Value(Walk(c.transform, path, depth), f.FieldType, depth), settings, 0);
+            int slash = path.LastIndexOf('/', star);
+            var parent = slash < 0 ? c.transform : Walk(c.transform, path.Substring(0, slash), depth);
+            string name = path.Substring(slash + 1, star - slash - 1);
+            int n = int.Parse(path.Substring(star + 1));
+            var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+            var items = Enumerable.Range(1, n).Select(i => Set(Value(Walk(parent, name + i, depth), et, depth), settings, i - 1)).ToArray();
+            if (f.FieldType.IsArray) { var a = Array.CreateInstance(et, n); Array.Copy(items, a, n); return a; }
+            var list = (IList)Activator.CreateInstance(f.FieldType);
+            foreach (var x in items) list.Add(x);
+            return list;
+        }
+
+        // "tag=T" tags the object; "member=false" sets a bool field or property of the component, "member=N"
+        // an int one, N, N+1… along a list.
+        static object Set(object v, string[] settings, int index)
+        {
+            foreach (var kv in settings.Skip(1).Select(x => x.Split('=')))
+            {
+                if (kv[0] == "tag") { ((Component)v).gameObject.tag = kv[1]; continue; }
+                object value = bool.TryParse(kv[1], out bool b) ? b : (object)(int.Parse(kv[1]) + index);
+                var f = v.GetType().GetField(kv[0]);
+                if (f != null) f.SetValue(v, value); else v.GetType().GetProperty(kv[0]).SetValue(v, value);
+            }
+            return v;
+        }
+
+        static object Value(Transform t, Type type, int depth) =>
+            type == typeof(GameObject) ? t.go : typeof(Transform).IsAssignableFrom(type) ? (object)t : Need(t.go, type, depth);
+
+        static Component Need(GameObject g, Type type, int depth) =>
+            g.comps.FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed) ?? Placeholders.AddFilled(g, type, depth + 1);
+
+        static Transform Walk(Transform from, string path, int depth)
+        {
+            var t = from;
+            foreach (var part in path.Split('/'))
+            {
+                var bits = part.Split(':');
+                bool screen = bits[0].EndsWith("@screen");
+                if (screen) bits[0] = bits[0].Substring(0, bits[0].Length - "@screen".Length);
+                var at = screen ? new[] { bits[0] } : bits[0].Split('@');
+                var next = t.FindRaw(at[0]);
+                if (next == null) { next = Placeholders.NewObject(at[0], t).transform; next.localPosition = Vector3.zero; }
+                if (at.Length > 1) { var xy = at[1].Split(','); next.localPosition = new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0); }
+                t = next;
+                if (bits.Length > 1)
+                    foreach (var n in bits[1].Split(','))
+                        Need(t.go, Engine.FindType(n, typeof(Component)), depth);
+                if (screen) ((BoxCollider2D)Need(t.go, typeof(BoxCollider2D), depth)).size = new Vector2(1e9f, 1e9f);
+            }
+            return t;
+        }
+    }
+}
