@@ -70,10 +70,6 @@ public class GearEquipSceneController : BaseSceneController
             }
         }
         gearChangeHandler.SortSlots();
-
-        // GearChangeHandler edits GearDao's equipped-gear cache on every move, so the cache is
-        // loaded from the server first.
-        LomWebHandler.handleWebTransaction(this, GearDao.createWebTransaction());
     }
 
     /// <summary>

@@ -185,9 +185,7 @@ public class GearMakeSceneController : BaseSceneController
         UiUtils.SetSizeDelta( gear, new Vector2( GRID_SIZE, GRID_SIZE ) );
 
         float loweY = top - 230;
-        // The 350 in this sentence is fixed text and is not tied to gearMakeCost, which is what is
-        // actually shown and charged.
-        string text = string.Format("花费350秘矿，地精工匠愿意为你打造一件{0}！但这些家伙的脾气很古怪，打造出的装备品质完全取决于他们的心情！", attributes.desc);
+        string text = string.Format("花费{1}秘矿，地精工匠愿意为你打造一件{0}！但这些家伙的脾气很古怪，打造出的装备品质完全取决于他们的心情！", attributes.desc, gearMakeCost);
         Text inputText = UiUtils.createNormalText( frame.gameObject, 263, loweY, 325, 30, text );
         inputText.fontSize = 28;
         inputText.color    = UiUtils.ColorFromHex( 0xfff8d874 );

@@ -185,10 +185,10 @@ public class MercenaryCampSceneController : BaseSceneController {
             foreach (MercenaryCampGrid mercenaryCampGrid in mercampGrids) {
                 MercenaryCampGridSprite campGridSprite = campGridEntities[mercenaryCampGrid.id];
 
-                // Only one automatic refresh runs at a time, and only for slots still in the None
-                // state. A slot that has reached Ready, Success or Error is never auto-refreshed
-                // again by this loop.
-                bool isTimeToFresh = mercenaryCampGrid.nextRereshTime == 0 && campGridSprite.refreshStatus == MercenaryCampGridSprite.CampGridRefreshStatus.None;
+                // Only one automatic refresh runs at a time, for slots not yet refreshed or last
+                // refreshed successfully; a slot being refreshed (Ready) or failed (Error, which
+                // has its retry button) is left alone.
+                bool isTimeToFresh = mercenaryCampGrid.nextRereshTime == 0 && (campGridSprite.refreshStatus == MercenaryCampGridSprite.CampGridRefreshStatus.None || campGridSprite.refreshStatus == MercenaryCampGridSprite.CampGridRefreshStatus.Success);
                 if (isTimeToFresh && !isRefreshingGrid) {
                     campGridSprite.refreshStatus = MercenaryCampGridSprite.CampGridRefreshStatus.Ready;
                     refreshGrid(mercenaryCampGrid);

@@ -62,11 +62,13 @@ public class MercenaryDao
                 {
                     LomResponse<Card> resp = JsonConvert.DeserializeObject<LomResponse<Card>>(webRs.Text);
                     GameUserSession session = GameUserSession.Instance;
-                    // The recruited card is added to the current quest mode's card list before the
-                    // user cards are refreshed. The refresh comes first so the callback sees the
-                    // card already present.
-                    session.cardsData[session.sessionUser.questMode].Add(resp.data);
-                    CardUtils.refreshUserCards(session.sessionUser.questMode);
+                    // On status 0 the recruited card is added to the current quest mode's card list
+                    // and the user cards are refreshed before the callback, so it sees the card.
+                    if (resp.status == 0)
+                    {
+                        session.cardsData[session.sessionUser.questMode].Add(resp.data);
+                        CardUtils.refreshUserCards(session.sessionUser.questMode);
+                    }
                     callback(resp);
                 }
             }

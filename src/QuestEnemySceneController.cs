@@ -59,14 +59,14 @@ public class QuestEnemySceneController : BaseSceneController
       QuestMode questMode = GameUserSession.Instance.sessionUser.questMode;
 
       BattleType battleType;
-      // The main quest mode fights as Quest, and every other mode fights as Task.
+      // The main quest mode fights as Quest, and the dungeon as Dungeon.
       if (questMode == QuestMode.Main)
       {
         battleType = BattleType.Quest;
       }
       else
       {
-        battleType = BattleType.Task;
+        battleType = BattleType.Dungeon;
       }
 
 

@@ -200,6 +200,8 @@ public class StoreroomSceneController : BaseSceneController
             SoundManager.Instance.play(SoundEnum.BUTTON_CLICK);
             LomSceneManager.pushScene(this, typeof(BagSceneController));
         });
+        // the back button leaves the storeroom
+        backButton.onClick.AddListener(SceneBackButtonClick);
 
         // 启动新手指导
         startUserGuideIfApplicable();

@@ -1,8 +1,3 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
@@ -11,47 +6,11 @@ using Xunit;
 /// </summary>
 public class ArenaTests
 {
-    static LomGameServer.GameServer own;
-    static StringWriter ownLog;
-
-    // Logs in against a private stand-in server on a copy of the data, some files replaced (path
-    // under data/, JSON, ...); what the server received is in ownLog.
-    static void LoginWith(params string[] fileAndJson)
-    {
-        own?.Stop();
-        string src = Path.Combine(AppContext.BaseDirectory, "data");
-        string dir = Path.Combine(Path.GetTempPath(), "lom-arena-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, Path.GetRelativePath(src, f))));
-            File.Copy(f, Path.Combine(dir, Path.GetRelativePath(src, f)));
-        }
-        for (int i = 0; i < fileAndJson.Length; i += 2)
-        {
-            File.WriteAllText(Path.Combine(dir, fileAndJson[i]), fileAndJson[i + 1]);
-        }
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ownLog = new StringWriter();
-        own = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(ownLog) };
-        own.Start(port);
-        Environment.SetEnvironmentVariable("LOM_DATA_PATH", Path.Combine(Path.GetTempPath(), "lom-test-" + Guid.NewGuid().ToString("N")));
-        Host.Speed = 4;
-        Play.Start("127.0.0.1:" + port);
-        Game.WaitFor("网络错误!");
-        Game.Run("click confirmButton");
-        Game.WaitFor("options: stand-in");
-        Game.Run("click enterButton");
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
-    }
-
     // From the main screen's arena building to the arena list.
     static string ArenaList(params string[] fileAndJson)
     {
-        LoginWith(fileAndJson);
+        Game.Login(fileAndJson);
+        Game.CloseNotice();
         Game.Run("click arena");
         return Game.WaitFor("arenaRow2");
     }
@@ -64,22 +23,6 @@ public class ArenaTests
         Game.Run("click enterButton");
         return Game.WaitFor("nameText1");
     }
-
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
-    // Runs frames until the server has received the request that many times.
-    static void WaitForRequest(string request, int times)
-    {
-        for (int i = 0; i < 120 && Count(ownLog.ToString(), request) < times; i++)
-        {
-            Host.Wait(0.25f);
-        }
-        Assert.Equal(times, Count(ownLog.ToString(), request));
-    }
-
-    // A data file with one value replaced.
-    static string Data(string file, string from, string to) =>
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file)).Replace(from, to);
 
     const string STOREROOM = "user-storeroom/get.json", PROPS = "quest/user-props.json";
 
@@ -101,13 +44,15 @@ public class ArenaTests
         // an arena without a top reward card leaves the card area empty
         Game.Run("click arenaRow2/transparentButton(Clone)");
         Assert.DoesNotContain("listFrame/CardFrame", Game.Run("screen"));
+        Game.Run("click backButton");
+        Assert.DoesNotContain("Arena", Game.WaitFor("== MainSceneController"));
     }
 
     [Fact]
     public void EnteringAnArenaShowsTheRecordAndThreeOpponents()
     {
         string screen = Arena(0);
-        Assert.Contains("GET /arena/enter?id=1 -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/enter?id=1 -> 200", Game.Requests);
         Assert.Contains("userArenaMight  \"3260\"", screen);
         Assert.Contains("userArenaRank  \"15\"", screen);
         Assert.Contains("userArenaWin  \"4\"", screen);
@@ -120,6 +65,8 @@ public class ArenaTests
         Assert.Contains("fightButton1  [button \"\"]", screen);
         Assert.Contains("fightButton3  [button \"\" disabled]", screen);
         Assert.Contains("battleFrame3/arena_result_win", screen);
+        Game.Run("click backButton");
+        Assert.DoesNotContain("ArenaSceneController", Game.WaitFor("arenaRow2"));
     }
 
     [Fact]
@@ -128,20 +75,20 @@ public class ArenaTests
         Arena(0);
         Game.Run("click fightButton2");
         string screen = Game.WaitFor("BattleButton(Clone)");
-        Assert.Contains("GET /partysnap/get?userId=202&refId=1&snapType=Arena -> 200", ownLog.ToString());
+        Assert.Contains("GET /partysnap/get?userId=202&refId=1&snapType=Arena -> 200", Game.Requests);
         Assert.Contains("rightPlayerNameText  \"赤焰法师\"", screen);
         Assert.Contains("rightHpText  \"6103\"", screen);
-        Assert.DoesNotContain("/arena/check-attack", ownLog.ToString());
+        Assert.DoesNotContain("/arena/check-attack", Game.Requests);
     }
 
     [Fact]
     public void AGuildArenaAsksTheServerBeforeAFightAndTakesNoTicket()
     {
-        string screen = Arena(1, STOREROOM, Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"));
+        string screen = Arena(1, STOREROOM, Game.Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"));
         Assert.Contains("arena_result_lose", screen);
         Game.Run("click fightButton1");
         screen = Game.WaitFor("BattleButton(Clone)");
-        Assert.Contains("GET /arena/check-attack -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/check-attack -> 200", Game.Requests);
         Assert.Contains("rightPlayerNameText  \"铁壁守卫\"", screen);
         Assert.DoesNotContain("UseArenaTicket", screen);
     }
@@ -152,18 +99,18 @@ public class ArenaTests
         Arena(1, "arena/check-attack.json", "{\"status\": 1, \"data\": null}");
         Game.Run("click fightButton1");
         Game.WaitFor("你需要公会授权才能战斗！");
-        Assert.DoesNotContain("/partysnap/get", ownLog.ToString());
+        Assert.DoesNotContain("/partysnap/get", Game.Requests);
     }
 
     [Fact]
     public void WithoutATicketOneIsBoughtForDiamondsAndTheFightGoesOn()
     {
-        Arena(0, STOREROOM, Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"));
+        Arena(0, STOREROOM, Game.Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"));
         Game.Run("click fightButton1");
         Game.WaitFor("你的竞技场门票不足，需要花费20钻石购买一张吗？");
         Game.Run("click 购买并使用");
         Game.WaitFor("== PreBattleSceneController");
-        Assert.Contains("GET /arena/buy-ticket -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/buy-ticket -> 200", Game.Requests);
         Assert.Equal(1, GameUserSession.Instance.userStoreroom.ticket);
         Assert.Equal(500, GameUserSession.Instance.userProperties.diamond);
     }
@@ -171,8 +118,8 @@ public class ArenaTests
     [Fact]
     public void TicketPurchaseChecksDiamondsAndCanBeClosed()
     {
-        Arena(0, STOREROOM, Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"),
-            PROPS, Data(PROPS, "\"diamond\": 520", "\"diamond\": 15"));
+        Arena(0, STOREROOM, Game.Data(STOREROOM, "\"ticket\": 5", "\"ticket\": 0"),
+            PROPS, Game.Data(PROPS, "\"diamond\": 520", "\"diamond\": 15"));
         Game.Run("click fightButton1");
         Game.WaitFor("购买并使用");
         Game.Run("click 购买并使用");
@@ -182,7 +129,7 @@ public class ArenaTests
         string screen = Game.Run("screen");
         Assert.DoesNotContain("UseArenaTicket", screen);
         Assert.Contains("ticketText  \"0\"", screen);
-        Assert.DoesNotContain("/arena/buy-ticket", ownLog.ToString());
+        Assert.DoesNotContain("/arena/buy-ticket", Game.Requests);
     }
 
     [Fact]
@@ -193,7 +140,7 @@ public class ArenaTests
         Game.WaitFor("BattleButton(Clone)");
         Game.Run("click BattleButton");
         Game.WaitFor("门票不足！");
-        Assert.Contains("GET /arena/attack?id=3&attackId=207 -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/attack?id=3&attackId=207 -> 200", Game.Requests);
         Assert.DoesNotContain("BattleSceneController", Game.Run("screen").Replace("PreBattleSceneController", ""));
     }
 
@@ -202,8 +149,8 @@ public class ArenaTests
     {
         Arena(0);
         Game.Run("click refreshButton");
-        WaitForRequest("GET /arena/enter?id=1 ", 2);
-        Assert.Contains("GET /arena/refresh?id=1 -> 200", ownLog.ToString());
+        Game.Received("GET /arena/enter?id=1 ", 2);
+        Assert.Contains("GET /arena/refresh?id=1 -> 200", Game.Requests);
         Assert.DoesNotContain("UseArenaRefresh", Game.Run("screen"));
     }
 
@@ -216,38 +163,38 @@ public class ArenaTests
         Game.Run("click 立即刷新");
         string screen = Game.WaitFor("rechargeSprite/text  \"510\"");
         Assert.DoesNotContain("UseArenaRefresh", screen);
-        Assert.Contains("GET /arena/buy-refresh?id=2 -> 200", ownLog.ToString());
-        WaitForRequest("GET /arena/enter?id=2 ", 2);
+        Assert.Contains("GET /arena/buy-refresh?id=2 -> 200", Game.Requests);
+        Game.Received("GET /arena/enter?id=2 ", 2);
     }
 
     [Fact]
     public void AStreakItemIsUsedAfterConfirmingAndThenTheBonusIsBought()
     {
-        Arena(0, STOREROOM, Data(STOREROOM, "\"continuousWin\": 2", "\"continuousWin\": 1"));
+        Arena(0, STOREROOM, Game.Data(STOREROOM, "\"continuousWin\": 2", "\"continuousWin\": 1"));
         Game.Run("click cwButton");
         Game.WaitFor("在竞技场每场战斗你都能获得10%的力量奖励");
         Game.Run("click 确定");
         Game.WaitFor("cwTimeText  \"2");
-        Assert.Contains("GET /arena/acw -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/acw -> 200", Game.Requests);
         // the last streak item is gone: now the bonus is bought
         Game.Run("click cwButton");
         Game.WaitFor("购买并使用");
         Game.Run("click 购买并使用");
         string screen = Game.WaitFor("rechargeSprite/text  \"470\"");
-        Assert.Contains("GET /arena/bcw -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/bcw -> 200", Game.Requests);
         Assert.DoesNotContain("UseContinuousWin", screen);
     }
 
     [Fact]
     public void BuyingTheStreakBonusChecksDiamonds()
     {
-        Arena(0, STOREROOM, Data(STOREROOM, "\"continuousWin\": 2", "\"continuousWin\": 0"),
-            PROPS, Data(PROPS, "\"diamond\": 520", "\"diamond\": 40"));
+        Arena(0, STOREROOM, Game.Data(STOREROOM, "\"continuousWin\": 2", "\"continuousWin\": 0"),
+            PROPS, Game.Data(PROPS, "\"diamond\": 520", "\"diamond\": 40"));
         Game.Run("click cwButton");
         Game.WaitFor("购买并使用");
         Game.Run("click 购买并使用");
         Game.WaitFor("钻石不足！");
-        Assert.DoesNotContain("/arena/bcw", ownLog.ToString());
+        Assert.DoesNotContain("/arena/bcw", Game.Requests);
     }
 
     [Fact]
@@ -256,7 +203,7 @@ public class ArenaTests
         Arena(0);
         Game.Run("click rewardButton");
         string screen = Game.WaitFor("已 领 取 奖 励");
-        Assert.Contains("GET /arena-reward/list-json?arenaId=1 -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena-reward/list-json?arenaId=1 -> 200", Game.Requests);
         Assert.Contains("已 领 取 奖 励 : 3/5", screen);
         Assert.Contains("arena_reward_might_point/normalText(Clone)  \"8000\"", screen);
         Assert.Contains("\"公会贡献币\"", screen);
@@ -266,6 +213,8 @@ public class ArenaTests
         Assert.Contains("你 的 排 名 : 15", screen);
         Assert.Contains("排名: 4 - 10", screen);
         Assert.DoesNotContain("arena_reward_might_point", screen);
+        Game.Run("click backButton");
+        Assert.DoesNotContain("ArenaReward", Game.Run("screen"));
     }
 
     [Fact]
@@ -274,14 +223,14 @@ public class ArenaTests
         Arena(0);
         Game.Run("click rankingButton");
         string screen = Game.WaitFor("rankRow4");
-        Assert.Contains("GET /arena/get-ranking?start=0&id=1 -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/get-ranking?start=0&id=1 -> 200", Game.Requests);
         Assert.Contains("canvas/normalText(Clone)  \"林风\"", screen);
         Assert.Contains("canvas/normalText(Clone)  \"3260\"", screen);
         Assert.Contains("rankRow2/arena_ranking_number_3", screen);
         Assert.Contains("rankRow3/normalText(Clone)  \"4\"", screen);
         Assert.Contains("rankRow1/normalText(Clone)  \"苍穹之翼\"", screen);
         // a player without a guild has no guild column
-        Assert.Equal(3, Count(screen, "rankRow3/normalText"));
+        Assert.Equal(3, Game.Count(screen, "rankRow3/normalText"));
     }
 
     [Fact]
@@ -295,9 +244,13 @@ public class ArenaTests
         Assert.Contains("rankRow1/normalText(Clone)  \"月影\"", screen);
         Game.Run("click rankRow1/个人战绩");
         screen = Game.WaitFor("\"2870\"");
-        Assert.Contains("GET /arena/get-guild-ranking-details?start=0&id=2&guildId=3 -> 200", ownLog.ToString());
+        Assert.Contains("GET /arena/get-guild-ranking-details?start=0&id=2&guildId=3 -> 200", Game.Requests);
         Assert.Contains("rankRow0/normalText(Clone)  \"赤焰法师\"", screen);
         Assert.Contains("rankRow3/normalText(Clone)  \"2870\"", screen);
+        Game.Run("click backButton");
+        Assert.DoesNotContain("GuildDetails", Game.Run("screen"));
+        Game.Run("click backButton");
+        Assert.DoesNotContain("ArenaRanking", Game.Run("screen"));
     }
 
     [Fact]

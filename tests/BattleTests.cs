@@ -14,8 +14,7 @@ public class BattleTests
     static void MainScreen()
     {
         Game.Login();
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
     }
 
     // From the start to the face-off with an opponent of the first arena.
@@ -45,7 +44,7 @@ public class BattleTests
     {
         foreach (string hp in hps)
         {
-            Assert.Contains("CommonStick(Clone)/valueText  \"" + hp + "\"", screen);
+            Assert.True(screen.Contains("CommonStick(Clone)/valueText  \"" + hp + "\""), "no HP " + hp + " in:\n" + screen);
         }
     }
 
@@ -193,7 +192,7 @@ public class BattleTests
     public void ADungeonFaceOffOpensThePartyAndRedrawsTheLeftSideOnReturn()
     {
         MainScreen();
-        PartyInfo enemy = PartyUtils.PartyInfoFromJson(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "data", "partysnap", "get.userId=201.json")));
+        PartyInfo enemy = PartyUtils.PartyInfoFromJson(Game.Data("partysnap/get.userId=201.json"));
         LomSceneManager.pushScene(LomSceneManager.currentController, typeof(PreBattleSceneController), new Dictionary<string, object> {
             { "battleType", BattleType.Dungeon }, { "rightPlayer", new User { id = 201, name = "暗夜骑士" } },
             { "rightPartyInfo", enemy }, { "callback", (Action<int>)(s => { }) } }, true);
@@ -205,7 +204,7 @@ public class BattleTests
         // back saves the party (/party/edit answers it as the server keeps it): the left side is
         // drawn again from the session's party
         Game.Run("click backButton");
-        for (int i = 0; i < 40 && Game.Run("screen").Contains("PartySceneController"); i++) Host.Wait(0.25f);
+        Game.WaitUntilGone("PartySceneController");
         PartyInfo mine = GameUserSession.Instance.partyInfoData[QuestMode.Main];
         Assert.NotEqual(2011, mine.atk);
         screen = Game.Run("screen");
@@ -219,7 +218,7 @@ public class BattleTests
     public void AReplaysCallbackGetsOneForAWinAndTwoForALoss(string resultFile, int status)
     {
         MainScreen();
-        string json = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "data", resultFile));
+        string json = Game.Data(resultFile);
         BattleResult result = Newtonsoft.Json.JsonConvert.DeserializeObject<LomResponse<BattleResult>>(json).data;
         foreach (Party party in result.attackerParties) PartyUtils.OrganizeParty(party);
         foreach (Party party in result.defenderParties) PartyUtils.OrganizeParty(party);

@@ -11,8 +11,7 @@ public class CardTests
     static string Open(string building, string text)
     {
         Game.Login();
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
         Game.Run("click " + building);
         return Game.WaitFor(text);
     }
@@ -40,7 +39,7 @@ public class CardTests
         Assert.Contains("partyInfoFoodText  \"40\"", screen);
         Assert.Contains("partyAtkText3  \"328\"", screen);
         // one avatar per card: 4 + 2 + 1
-        Assert.Equal(7, Count(screen, "/CardAvatar  "));
+        Assert.Equal(7, Game.Count(screen, "/CardAvatar  "));
         Game.Run("click backButton");
         Game.WaitFor("== MainSceneController");
     }
@@ -61,14 +60,14 @@ public class CardTests
     {
         string screen = PartyEdit();
         // the four cards in no party
-        Assert.Equal(4, Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(4, Game.Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         Assert.Contains("partyCardSlot1/grid/CardAvatar", screen);
         Game.Run("drag CardFrame(Clone) frame2/partyCardSlot3");
         screen = Game.Run("screen");
         Assert.Contains("frame2/partyCardSlot3/grid/CardAvatar", screen);
         Assert.Contains("partyHpText2  \"2479\"", screen);
         Assert.Contains("partyInfoFoodText  \"48\"", screen);
-        Assert.Equal(3, Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(3, Game.Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         // leaving saves; the party screen shows the totals that /party/edit answered
         Game.Run("click backButton");
         screen = Game.WaitFor("partyInfoHpText  \"7610\"");
@@ -98,7 +97,7 @@ public class CardTests
         string screen = Game.Run("screen");
         Assert.DoesNotContain("frame3/partyCardSlot1/grid/CardAvatar", screen);
         Assert.Contains("partyHpText3  \"0\"", screen);
-        Assert.Equal(5, Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(5, Game.Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         // a second card of a template already in a party is refused (梅林, 576 hp)
         Game.Run("drag 576 frame3/partyCardSlot1");
         Game.WaitFor("该卡片已经在你的队伍中");
@@ -114,8 +113,7 @@ public class CardTests
     {
         Game.Login();
         GameUserSession.Instance.sessionUser.userGuideIndex = 3;
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
         Game.Run("click trainingCamp");
         Game.WaitFor("点击编队按钮！");
         Game.Run("click partyEditButton");
@@ -173,7 +171,7 @@ public class CardTests
         Game.Run("wait 0.5");
         string screen = Game.Run("screen");
         Assert.DoesNotContain("[button \"1273\"]", screen);
-        Assert.Equal(3, Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(3, Game.Count(screen, "PartyCardFrameSlot(Clone)/grid/CardFrame(Clone)  "));
     }
 
     [Fact]
@@ -218,7 +216,7 @@ public class CardTests
         string screen = Game.Run("screen");
         Assert.DoesNotContain("mainCardSlot/grid/CardFrame", screen);
         Assert.DoesNotContain("supportCardSlot", screen);
-        Assert.Equal(11, Count(screen, "CardUpgradeFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(11, Game.Count(screen, "CardUpgradeFrameSlot(Clone)/grid/CardFrame(Clone)  "));
     }
 
     [Fact]
@@ -227,7 +225,7 @@ public class CardTests
         Upgrade();
         Game.Run("click evoButton");
         string screen = Game.WaitFor("CardEvoFrameSlot(Clone)");
-        Assert.Equal(4, Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(4, Game.Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         // a locked card is refused
         Game.Run("drag 386 mainCardSlot1");
         Game.WaitFor("该卡片已被锁定，请解锁再进化！");
@@ -236,7 +234,7 @@ public class CardTests
         screen = Game.Run("screen");
         Assert.Contains("mainCardSlot1/grid/CardFrame(Clone)/EvoPercentFrame(Clone)  \"+5%\"", screen);
         // only the other 梅林 stays in the list
-        Assert.Equal(1, Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(1, Game.Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         Game.Run("drag 576 mainCardSlot2");
         screen = Game.Run("screen");
         Assert.Contains("hpText  \"731\"", screen);
@@ -246,7 +244,7 @@ public class CardTests
         screen = Game.WaitFor("coinText  \"12150\"");
         Assert.Contains("partyInfoHpText  \"6447\"", screen);
         Assert.DoesNotContain("mainCardSlot1/grid/CardFrame", screen);
-        Assert.Equal(2, Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
+        Assert.Equal(2, Game.Count(screen, "CardEvoFrameSlot(Clone)/grid/CardFrame(Clone)  "));
         Game.Run("click upgradeButton");
         Game.WaitFor("== CardUpgradeSceneController");
     }
@@ -311,15 +309,5 @@ public class CardTests
         Game.WaitFor("死神");
         Game.Run("click CommonBuyButton(Clone)");
         Game.WaitFor("钻石不足！");
-    }
-
-    static int Count(string text, string part)
-    {
-        int n = 0;
-        for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + 1))
-        {
-            n++;
-        }
-        return n;
     }
 }

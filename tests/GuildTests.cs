@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -11,81 +8,13 @@ using Xunit;
 /// </summary>
 public class GuildTests
 {
-    static LomGameServer.GameServer own;
-    static StringWriter ownLog;
-    static string dir;
-
-    // Logs in against a private stand-in server on a copy of the data, some files replaced (path
-    // under data/, JSON, ...); what the server received is in Requests.
-    static void LoginWith(params string[] fileAndJson)
-    {
-        own?.Stop();
-        string src = Path.Combine(AppContext.BaseDirectory, "data");
-        dir = Path.Combine(Path.GetTempPath(), "lom-guild-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, Path.GetRelativePath(src, f))));
-            File.Copy(f, Path.Combine(dir, Path.GetRelativePath(src, f)));
-        }
-        Answer(fileAndJson);
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ownLog = new StringWriter();
-        own = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(ownLog) };
-        own.Start(port);
-        Environment.SetEnvironmentVariable("LOM_DATA_PATH", Path.Combine(Path.GetTempPath(), "lom-test-" + Guid.NewGuid().ToString("N")));
-        Host.Speed = 4;
-        Play.Start("127.0.0.1:" + port);
-        Game.WaitFor("网络错误!");
-        Game.Run("click confirmButton");
-        Game.WaitFor("options: stand-in");
-        Game.Run("click enterButton");
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
-    }
-
-    // Changes the server's answers from now on, as its state would change.
-    static void Answer(params string[] fileAndJson)
-    {
-        for (int i = 0; i < fileAndJson.Length; i += 2)
-        {
-            File.WriteAllText(Path.Combine(dir, fileAndJson[i]), fileAndJson[i + 1]);
-        }
-    }
-
-    static string Requests => ownLog.ToString();
-
     static string Screen => Host.Screen();
-
-    // Runs frames until the server has logged the request (it logs after answering).
-    static void Sent(string request)
-    {
-        for (int i = 0; i < 100 && !Requests.Contains(request); i++)
-        {
-            Host.Wait(0.1f);
-        }
-        Assert.Contains(request, Requests);
-    }
-
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
-    // A default data file with values replaced (from, to, ...).
-    static string Data(string file, params string[] fromTo)
-    {
-        string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file));
-        for (int i = 0; i < fromTo.Length; i += 2)
-        {
-            text = text.Replace(fromTo[i], fromTo[i + 1]);
-        }
-        return text;
-    }
 
     // From the main screen's guild to the guild screen's first tab (info, or the list of guilds).
     static string Guild(params string[] fileAndJson)
     {
-        LoginWith(fileAndJson);
+        Game.Login(fileAndJson);
+        Game.CloseNotice();
         Game.Run("click guild");
         return Game.WaitFor("苍穹之翼");
     }
@@ -142,20 +71,20 @@ public class GuildTests
     {
         Guild();
         Game.Run("type 输入QQ群号码 987654");
-        Sent("POST /guild/president-edit -> 200 jsonMsg={\"id\":\"1\",\"qq\":\"987654\",\"notice\":\"%e6%af%8f");
+        Game.Received("POST /guild/president-edit -> 200 jsonMsg={\"id\":\"1\",\"qq\":\"987654\",\"notice\":\"%e6%af%8f");
         Game.Run("click 关闭");
-        Sent("\"qq\":\"987654\",\"notice\":\"%e6%af%8f");
-        Sent("\"status\":\"ApplyDisabled\"}");
+        Game.Received("\"qq\":\"987654\",\"notice\":\"%e6%af%8f");
+        Game.Received("\"status\":\"ApplyDisabled\"}");
         Assert.Contains("[button \"开启\"]", Screen);
     }
 
     [Fact]
     public void AMemberSeesTheInfoReadOnlyAndNoWarToDeclare()
     {
-        string screen = Guild(GUILD, Data(GUILD, "\"id\": 10001", "\"id\": 10009"));
+        string screen = Guild(GUILD, Game.Data(GUILD, "\"id\": 10001", "\"id\": 10009"));
         Assert.Contains("[input \"123456789\" disabled]", screen);
         Assert.DoesNotContain("开启", screen);
-        Answer(WAR, "{\"status\": 3}");
+        Game.Answer(WAR, "{\"status\": 3}");
         Assert.Contains("\"公会没有进行中的战争！\"", Click("战争", "没有进行中"));
         Assert.DoesNotContain("删除", Click("成员列表", "memberRow4"));
     }
@@ -170,22 +99,22 @@ public class GuildTests
         Assert.Contains(Box(3, false), screen);
         Click("memberRow3/common_checkbox", "确定让王小二出战竞技场？");
         Click("确定", Box(3, true));
-        Sent("GET /guild/add-arena-user?id=10004");
+        Game.Received("GET /guild/add-arena-user?id=10004");
         // a locked entry is refused here, with no request
         Click("memberRow1/common_checkbox", "此出战人员已锁定！");
-        Assert.DoesNotContain("remove-arena-user", Requests);
+        Assert.DoesNotContain("remove-arena-user", Game.Requests);
         Assert.Contains(Box(1, true), Screen);
     }
 
     [Fact]
     public void ArenaFightersCostResourcesAndLockedOnesStay()
     {
-        Guild(STOREROOM, Data(STOREROOM, "\"diamond\": 80", "\"diamond\": 5"));
+        Guild(STOREROOM, Game.Data(STOREROOM, "\"diamond\": 80", "\"diamond\": 5"));
         Click("成员列表", "memberRow4");
         // 5 diamonds, 20 needed: the box flips back
         Click("memberRow3/common_checkbox", "钻石不足！");
         Assert.Contains(Box(3, false), Screen);
-        Assert.DoesNotContain("add-arena-user", Requests);
+        Assert.DoesNotContain("add-arena-user", Game.Requests);
         Ok();
         // the server reports 赵铁柱's entry locked: the box flips back and the next click is refused here
         Click("memberRow2/common_checkbox", "取消赵铁柱的竞技场出战资格？");
@@ -193,12 +122,12 @@ public class GuildTests
         Assert.Contains(Box(2, true), Screen);
         Ok();
         Click("memberRow2/common_checkbox", "此出战人员已锁定！");
-        Assert.Equal(1, Count(Requests, "remove-arena-user"));
+        Assert.Equal(1, Game.Count(Game.Requests, "remove-arena-user"));
         Ok();
         // an auction lot costs 10 diamonds
         Click("公会仓库", "cardRow1");
         Click("cardRow1/拍卖", "钻石不足！");
-        Assert.DoesNotContain("sent-card-to-bid", Requests);
+        Assert.DoesNotContain("sent-card-to-bid", Game.Requests);
     }
 
     [Fact]
@@ -208,9 +137,9 @@ public class GuildTests
         Click("成员列表", "memberRow4");
         Click("memberRow4/common_checkbox", "确定让李雪出战竞技场？");
         Click("确定", Box(4, true));
-        Sent("GET /guild/add-arena-user?id=10005");
+        Game.Received("GET /guild/add-arena-user?id=10005");
         Game.Run("wait 0.5");
-        Answer("guild/remove-arena-user.json", "{\"status\": 2}");
+        Game.Answer("guild/remove-arena-user.json", "{\"status\": 2}");
         Click("memberRow4/common_checkbox", "取消李雪的竞技场出战资格？");
         Click("确定", "此出战人员已锁定!");
         Assert.Contains(Box(4, true), Screen);
@@ -220,7 +149,7 @@ public class GuildTests
     public void DeletingAMemberCostsByContributionUnlessLongAbsent()
     {
         long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        Guild("guild/members.json", Data("guild/members.json", "1797120000000", (now - 3600000 * 5).ToString()));
+        Guild("guild/members.json", Game.Data("guild/members.json", "1797120000000", (now - 3600000 * 5).ToString()));
         string screen = Click("成员列表", "memberRow4");
         Assert.Contains(Row("memberRow1", "5时前"), screen);
         Click("memberRow4/删除", "李雪长期未登录，你现在可以免费将其逐出公会！");
@@ -228,9 +157,9 @@ public class GuildTests
         // 苏晴, contribution 95: 95 / 30 = 3
         Click("memberRow1/删除", "删除苏晴，公会将会根据其贡献值产生资源消耗： 水晶x3 钻石x30 木材x3 矿石x3");
         Click("确定", "删除成功！");
-        Sent("GET /guild/quit-member?id=10002");
+        Game.Received("GET /guild/quit-member?id=10002");
         Assert.DoesNotContain("\"苏晴\"", Screen);
-        Answer("guild/quit-member.json", "{\"status\": 4}");
+        Game.Answer("guild/quit-member.json", "{\"status\": 4}");
         Ok();
         Click("memberRow2/删除", "确定将赵铁柱逐出公会？");
         Click("确定", "该成员正在出战公会竞技场，需要结束后才可踢出！");
@@ -244,7 +173,7 @@ public class GuildTests
         Has(screen, "\"1500\"", "\"1200\"", "\"600\"", "\"80\"", "\"× 12\"", "\"× 8\"", "\"× 10\"", "\"× 40\"");
         Assert.DoesNotContain("common_continuous_win", screen);
         Click("itemRow0/拍卖", "已经加入到拍卖阵列");
-        Sent("GET /guild/sent-item-to-bid?itemType=ArenaTicket");
+        Game.Received("GET /guild/sent-item-to-bid?itemType=ArenaTicket");
         screen = Screen;
         Has(screen, Row("itemRow0", "× 7"), Row("resourceRow", "1400"), Row("resourceRow", "70"));
         Ok();
@@ -253,13 +182,13 @@ public class GuildTests
         Assert.Contains(Row("itemRow2", "× 5"), Screen);
         Ok();
         Click("cardRow0/拍卖", "已经加入到拍卖阵列");
-        Sent("GET /guild/sent-card-to-bid?id=3101");
+        Game.Received("GET /guild/sent-card-to-bid?id=3101");
         Assert.Contains(Row("cardRow0", "× 1"), Screen);
         Ok();
         // 3 summon charms, lots of 5
         Click("itemRow3/拍卖", "未达到拍卖要求的最小数量！");
         Ok();
-        Answer("guild/sent-item-to-bid.json", "{\"status\": 2, \"data\": 0}");
+        Game.Answer("guild/sent-item-to-bid.json", "{\"status\": 2, \"data\": 0}");
         Click("itemRow1/拍卖", "拍卖阵列已满");
         Assert.Contains(Row("itemRow1", "× 8"), Screen);
     }
@@ -273,11 +202,11 @@ public class GuildTests
         Assert.DoesNotContain(Row("itemRow1", "(你是最高出价者)"), screen);
         Assert.Matches("itemRow0/normalText\\(Clone\\)  \"剩余01:(29|30):\\d\\d\"", Game.WaitFor("剩余01:"));
         // the third lot ends after 3 s; won: the contribution left is the server's
-        Answer("bid/check-my-bid.json", "{\"status\": 0, \"data\": 260}");
+        Game.Answer("bid/check-my-bid.json", "{\"status\": 0, \"data\": 260}");
         Has(Game.WaitFor("你已得标"), Row("itemRow2", "已结束"), "guildContribText  \"260\"");
-        Sent("GET /bid/check-my-bid?id=63");
+        Game.Received("GET /bid/check-my-bid?id=63");
         Click("itemRow0/出价", "出价成功！");
-        Sent("GET /bid/bid?id=61&version=3");
+        Game.Received("GET /bid/bid?id=61&version=3");
         Assert.Contains(Row("itemRow0", "130"), Screen);
         Ok();
         // outbid: the server's price and version are taken for the next bid
@@ -285,7 +214,7 @@ public class GuildTests
         Assert.Contains(Row("itemRow1", "60"), Screen);
         Ok();
         Click("itemRow1/出价", "你的出价已被别人超过");
-        Sent("GET /bid/bid?id=62&version=5");
+        Game.Received("GET /bid/bid?id=62&version=5");
     }
 
     [Fact]
@@ -295,7 +224,7 @@ public class GuildTests
         string screen = Click("投票", "memberRow4/投票");
         Assert.Contains(Row("memberRow2", "赵铁柱"), screen);
         Click("memberRow1/投票", "你已经投了一票给 苏晴");
-        Sent("GET /guild/vote?id=10002");
+        Game.Received("GET /guild/vote?id=10002");
         screen = Screen;
         Assert.Contains("投票Panel/normalText(Clone)  \"你已经投过票!\"", screen);
         Assert.DoesNotContain("memberRow1/投票", screen);
@@ -304,14 +233,12 @@ public class GuildTests
     [Fact]
     public void PollShowsTheScheduleWhenClosedAndTheVoteWhenDone()
     {
-        Guild(GUILD, Data(GUILD, "\"pollEnabled\": true", "\"pollEnabled\": false"));
+        Guild(GUILD, Game.Data(GUILD, "\"pollEnabled\": true", "\"pollEnabled\": false"));
         Assert.Contains("投票会在每月1号零时开启，并在次日的零时结束！", Click("投票", "投票会在"));
-        Assert.DoesNotContain("has-voted", Requests);
-        LoginWith("guild/has-voted.json", "{\"status\": 1}");
-        Game.Run("click guild");
-        Game.WaitFor("苍穹之翼");
+        Assert.DoesNotContain("has-voted", Game.Requests);
+        Guild("guild/has-voted.json", "{\"status\": 1}");
         Assert.Contains("\"你已经投过票!\"", Click("投票", "你已经投过票!"));
-        Assert.DoesNotContain("/guild/members", Requests);
+        Assert.DoesNotContain("/guild/members", Game.Requests);
     }
 
     [Fact]
@@ -324,10 +251,10 @@ public class GuildTests
         Assert.Contains(Row("guildRow1", "晨曦之光"), screen);
         Click("guildRow1/邀请", "== WarInviteAllyGiftSceneController");
         Click("WarInviteAllyGiftSceneController/confirmButton", Row("guildRow1", "等待回应"));
-        Sent("GET /war/invite-ally?id=14&allyGift.diamond=0&allyGift.wood=0&allyGift.mineral=0&allyGift.crystal=0");
+        Game.Received("GET /war/invite-ally?id=14&allyGift.diamond=0&allyGift.wood=0&allyGift.mineral=0&allyGift.crystal=0");
         Assert.DoesNotContain("WarInviteAllyGiftSceneController", Screen);
         // a failed invitation keeps the gift dialog; cancelled, the row keeps its button
-        Answer("war/invite-ally.json", "{\"status\": 4}");
+        Game.Answer("war/invite-ally.json", "{\"status\": 4}");
         Click("guildRow0/邀请", "== WarInviteAllyGiftSceneController");
         Click("WarInviteAllyGiftSceneController/confirmButton", "公会资源不足，请调整礼物数量！");
         Ok();
@@ -345,9 +272,9 @@ public class GuildTests
         Has(screen, Row("memberRow0", "暗影议会"), Row("memberRow0", "翡翠森林"));
         screen = Click("memberRow0/宣战", "== GuildResourceUseSceneController");
         Has(screen, Cost("600"), Cost("300"), Cost("60"));
-        Answer(WAR, Data(WAR));
+        Game.Answer(WAR, Game.Data(WAR));
         Click("确定", "宣战成功！");
-        Sent("GET /war/declare?id=5");
+        Game.Received("GET /war/declare?id=5");
         Click("AlertSceneController/confirmButton", "邀请盟友");
     }
 
@@ -358,7 +285,7 @@ public class GuildTests
         Click("战争", "memberRow2/宣战");
         Click("memberRow1/宣战", "== GuildResourceUseSceneController");
         Click("确定", "公会资源不足，无法宣战！");
-        Answer(WAR, Data(WAR, "\"status\": 0", "\"status\": 2"));
+        Game.Answer(WAR, Game.Data(WAR, "\"status\": 0", "\"status\": 2"));
         Ok();
         Game.Run("click 拍卖");
         string screen = Click("战争", "盟军队伍");
@@ -374,7 +301,7 @@ public class GuildTests
         Click("退出公会Panel/退出公会", "你的公会贡献币将会清零");
         Click("确定", "你的公会下还有其他会员！");
         Assert.Contains("[toggle \"退出公会\" on", Screen);
-        Answer("guild/quit.json", Data("guild/quit.json"));
+        Game.Answer("guild/quit.json", Game.Data("guild/quit.json"));
         Ok();
         Click("退出公会Panel/退出公会", "你的公会贡献币将会清零");
         string screen = Click("确定", "guildRow5");
@@ -389,8 +316,8 @@ public class GuildTests
         string screen = Guild(GUILD, NO_GUILD);
         Has(screen, "[toggle \"公会列表\" on]", "guildTownButton  [button \"\" disabled]", Row("guildRow1", "等待批准"), Row("guildRow3", "公会满员"), Row("guildRow4", "申请关闭"), "guildRow0/申请加入");
         Click("guildRow0/申请加入", Row("guildRow0", "等待批准"));
-        Sent("GET /guild/join?id=11");
-        Answer("guild/join.json", "{\"status\": 1}");
+        Game.Received("GET /guild/join?id=11");
+        Game.Answer("guild/join.json", "{\"status\": 1}");
         Click("guildRow5/申请加入", "退出公会需要24小时后才能重新加入公会！");
     }
 
@@ -403,12 +330,12 @@ public class GuildTests
         Ok();
         Game.Run("type 输入公会名称 新月之誓");
         Click("保存", "退出公会需要24小时后才能创建公会！");
-        Sent("POST /guild/apply -> 200 jsonMsg={\"name\":\"%e6%96%b0%e6%9c%88%e4%b9%8b%e8%aa%93\"}");
+        Game.Received("POST /guild/apply -> 200 jsonMsg={\"name\":\"%e6%96%b0%e6%9c%88%e4%b9%8b%e8%aa%93\"}");
         // founded, but the reload finds no guild: the screen is left
-        Answer("guild/apply.json", "{\"status\": 0, \"data\": 0}");
+        Game.Answer("guild/apply.json", "{\"status\": 0, \"data\": 0}");
         Ok();
         Click("保存", "== MainSceneController");
-        Guild(GUILD, NO_GUILD, "user/login.json", Data("user/login.json", "\"salary\": 1260", "\"salary\": 10"));
+        Guild(GUILD, NO_GUILD, "user/login.json", Game.Data("user/login.json", "\"salary\": 1260", "\"salary\": 10"));
         Assert.Contains("身价值必须达到15才能创建公会！", Click("创建公会", "身价值必须达到15"));
     }
 
@@ -425,13 +352,14 @@ public class GuildTests
         Assert.Contains("guildTownButton  [button \"\"]", screen);
         Click("guildTownButton", "canvas/Guardhouse2 ");
         Game.Run("wait 1");
-        Assert.Equal(1, Count(Requests, "/guild-building/enter-town"));
+        Assert.Equal(1, Game.Count(Game.Requests, "/guild-building/enter-town"));
     }
 
     [Fact]
     public void TheQuestMapsGuildTaskShowsTheDaysResourceCounts()
     {
-        LoginWith();
+        Game.Login();
+        Game.CloseNotice();
         Game.Run("click gate");
         Game.WaitFor("公会日常任务");
         Game.Run("wait 3");
@@ -448,7 +376,7 @@ public class GuildTests
         Has(screen, "canvas/AlchemyWorkshop3 ", "canvas/HonorHall1 ", "canvas/MageGuild1 ", "canvas/Marketplace2 ", "canvas/TownButton(Clone) ", "canvas/建造 ",
             "quitAndStartQuestButton  [button");
         screen = Click("Guardhouse2", "== GuildBuildingInfoSceneController");
-        Sent("GET /guild-building/get-by-type?type=Guardhouse");
+        Game.Received("GET /guild-building/get-by-type?type=Guardhouse");
         Has(screen, "\"岗哨（2级）\"", "\"防御力加成：10%\"", "\"驻守：200金币/分钟\"", "[button \"驻守\"]", "[button \"升级\"]");
         Click("GuildBuildingInfoSceneController/canvas/BaseDialogFrame/closeButton", "canvas/建造  image:common_button [button \"建造\"]");
     }
@@ -459,17 +387,17 @@ public class GuildTests
         Town();
         Click("Guardhouse2", "[button \"驻守\"]");
         string screen = Click("驻守", "Guardhouse2/CardAvatar");
-        Sent("GET /garrison/start?type=Guardhouse");
+        Game.Received("GET /garrison/start?type=Guardhouse");
         Assert.DoesNotContain("GuildBuildingInfoSceneController", screen);
         Click("MageGuild1", "驻守期间不能进行其他操作!");
         Ok();
-        Answer("guild-building/get-by-type.type=Guardhouse.json", Data("guild-building/get-by-type.type=Guardhouse.json", "\"started\": false", "\"started\": true"));
+        Game.Answer("guild-building/get-by-type.type=Guardhouse.json", Game.Data("guild-building/get-by-type.type=Guardhouse.json", "\"started\": false", "\"started\": true"));
         screen = Click("Guardhouse2", "[button \"取消驻守\"]");
         Assert.Contains("\"（驻守中）\"", screen);
         Click("升级", "驻守期间不能进行其他操作!");
         Ok();
         screen = Click("取消驻守", "驻守结束，你获得了以下物品：");
-        Sent("GET /garrison/stop?type=Guardhouse");
+        Game.Received("GET /garrison/stop?type=Guardhouse");
         Assert.Contains("\"×360\"", screen);
         Game.Run("click 确定");
         screen = Game.WaitFor("canvas/建造  image:common_button [button \"建造\"]");
@@ -487,9 +415,9 @@ public class GuildTests
         // level 2's price: guildBuildingCost.upgradeGuardhouse.2.*
         Has(screen, Cost("600"), Cost("300"));
         screen = Click("确定", "canvas/Guardhouse3 ");
-        Sent("GET /guild-building/upgrade?type=Guardhouse");
+        Game.Received("GET /guild-building/upgrade?type=Guardhouse");
         Assert.DoesNotContain("GuildBuildingInfoSceneController", screen);
-        Answer("guild-building/upgrade.json", "{\"status\": 2}");
+        Game.Answer("guild-building/upgrade.json", "{\"status\": 2}");
         Click("MageGuild1", "[button \"升级\"]");
         Click("升级", "== GuildResourceUseSceneController");
         Click("确定", "公会资源不足！");
@@ -502,15 +430,15 @@ public class GuildTests
         Town("guild-building/build.json", "{\"status\": 1}");
         string screen = Click("建造", "== GuildBuildingBuildSceneController");
         Assert.Contains("common_info_grid/normalText(Clone)  \"祝福之池\"", screen);
-        Assert.Equal(1, Count(screen, "common_info_grid/建造"));
+        Assert.Equal(1, Game.Count(screen, "common_info_grid/建造"));
         Click("common_info_grid/建造", "\"建筑该建筑需要花费如下资源\"");
         Click("确定", "只有会长才能建造！");
-        Answer("guild-building/build.json", Data("guild-building/build.json"));
+        Game.Answer("guild-building/build.json", Game.Data("guild-building/build.json"));
         Ok();
         screen = Click("common_info_grid/建造", "\"建筑该建筑需要花费如下资源\"");
         Assert.Contains(Cost("400"), screen);
         screen = Click("确定", "canvas/BlessingPond1 ");
-        Sent("GET /guild-building/build?type=BlessingPond");
+        Game.Received("GET /guild-building/build?type=BlessingPond");
         Assert.DoesNotContain("GuildBuildingBuildSceneController", screen);
     }
 
@@ -525,7 +453,7 @@ public class GuildTests
         screen = Click("common_item_grid#10", "rightAmountText  \"17000\"");
         Assert.Contains("leftAmountText  \"1\"", screen);
         screen = Click("交易", "交易成功！");
-        Sent("GET /marketplace/exchange?from=Ticket&to=Coin&amount=1");
+        Game.Received("GET /marketplace/exchange?from=Ticket&to=Coin&amount=1");
         Has(screen, "frame/normalText(Clone)  \"29800\"", "frame/normalText(Clone)  \"4\"");
         Ok();
         // a summon stone costs 17 tickets: too many
@@ -537,7 +465,7 @@ public class GuildTests
         Assert.Contains("\"10%\"", screen);
         Click("common_item_grid#4", "\"11%\"");
         Click("保存", "canvas/Marketplace2 ");
-        Sent("GET /marketplace/save-rate?amount=11");
+        Game.Received("GET /marketplace/save-rate?amount=11");
         Assert.DoesNotContain("MarketplaceSceneController", Screen);
     }
 
@@ -545,16 +473,16 @@ public class GuildTests
     public void AlchemyStockExchangesForContribution()
     {
         // a full stock: production stopped until an exchange frees room
-        Town("alchemy-workshop/get-stock.json", Data("alchemy-workshop/get-stock.json", "\"status\": 0", "\"status\": 1"));
+        Town("alchemy-workshop/get-stock.json", Game.Data("alchemy-workshop/get-stock.json", "\"status\": 0", "\"status\": 1"));
         Click("AlchemyWorkshop3", "[button \"库存\"]");
         string screen = Click("库存", "  x  10");
         Has(screen, "\"  x  3\"", "\"  x  6\"", "\"  x  40\"", "\"库存到达上限，生产已停止！\"");
         Click("BaseDialogFrame/兑换", "兑换将会花费你10公会贡献币！");
         screen = Click("确定", "兑换成功！");
-        Sent("GET /alchemy-workshop/exchange?product=DungeonKey");
+        Game.Received("GET /alchemy-workshop/exchange?product=DungeonKey");
         Assert.Contains("\"  x  2\"", screen);
         Assert.DoesNotContain("库存到达上限", screen);
-        Answer("alchemy-workshop/exchange.json", "{\"status\": 1}");
+        Game.Answer("alchemy-workshop/exchange.json", "{\"status\": 1}");
         Ok();
         Click("BaseDialogFrame/兑换", "兑换将会花费你10公会贡献币！");
         Click("确定", "公会贡献币不足！");
@@ -563,8 +491,8 @@ public class GuildTests
     // A special town holding the resource workshop, with the player's coins.
     static string Workshop(int coin)
     {
-        Town(TOWN, Data(TOWN, "\"specialBuildingType\": 6", "\"specialBuildingType\": 8", "\"buildingType\": 6", "\"buildingType\": 8"),
-            "quest/user-props.json", Data("quest/user-props.json", "12800", coin.ToString()));
+        Town(TOWN, Game.Data(TOWN, "\"specialBuildingType\": 6", "\"specialBuildingType\": 8", "\"buildingType\": 6", "\"buildingType\": 8"),
+            "quest/user-props.json", Game.Data("quest/user-props.json", "12800", coin.ToString()));
         return Click("ResourceWorkshop2", "== GuildBuildingInfoSceneController");
     }
 
@@ -577,7 +505,7 @@ public class GuildTests
         Assert.Contains("\"公会提成：20金币\"", screen);
         Assert.DoesNotContain("驻守", screen);
         Click("购买", "购买成功！");
-        Sent("GET /resource-workshop/buy?id=808");
+        Game.Received("GET /resource-workshop/buy?id=808");
         Click("AlertSceneController/confirmButton", "[button \"建造\"]");
     }
 
@@ -586,39 +514,39 @@ public class GuildTests
     {
         Workshop(40);
         Click("购买", "== UseCoinSceneController");
-        Assert.DoesNotContain("resource-workshop/buy", Requests);
+        Assert.DoesNotContain("resource-workshop/buy", Game.Requests);
     }
 
     [Fact]
     public void ThePendingWarIsJoinedAndOpensOnTime()
     {
-        Town(TOWN, Data(TOWN, "\"warInfo\": null", "\"warInfo\": {\"warId\": 7, \"participantStatus\": 0, \"time\": 6}"),
-            "war/list-battles.json", Data("war/list-battles.json", "\"time\": 20", "\"time\": 1"),
-            "war/next-battle.replayId=903.json", Data("war/next-battle.replayId=903.json", "\"time\": 20", "\"time\": 1"));
+        Town(TOWN, Game.Data(TOWN, "\"warInfo\": null", "\"warInfo\": {\"warId\": 7, \"participantStatus\": 0, \"time\": 6}"),
+            "war/list-battles.json", Game.Data("war/list-battles.json", "\"time\": 20", "\"time\": 1"),
+            "war/next-battle.replayId=903.json", Game.Data("war/next-battle.replayId=903.json", "\"time\": 20", "\"time\": 1"));
         Assert.Contains("战争开始倒计时：00:00:0", Screen);
         // the special buildings are closed during a war
         Click("Marketplace2", "公会正处于战争中，暂时无法使用!");
         Ok();
         Click("参战", "参战成功！");
-        Sent("GET /war/join?id=7");
+        Game.Received("GET /war/join?id=7");
         Ok();
         string screen = Game.WaitFor("== WarSceneController");
-        Sent("GET /war/get?id=7");
+        Game.Received("GET /war/get?id=7");
         Has(screen, "attackerText  \"苍穹之翼，铁血公会\"", "defenderText  \"暗影议会，星辰联盟\"");
         Game.WaitFor("[button \"林风\"]");
         // 4 against 5 at first; 902 lost and 901 won, then 903 and 904 won
         screen = Game.WaitFor("公会苍穹之翼取得了战争的最后胜利！");
         Has(screen, "[button \"王小二\"]", "leftAmountText  \"3\"", "rightAmountText  \"2\"");
-        Sent("GET /war/next-battle?id=7&replayId=904");
+        Game.Received("GET /war/next-battle?id=7&replayId=904");
     }
 
     [Fact]
     public void ABattleOfTheWarIsReplayedAndTheWarShownAgain()
     {
-        Town(TOWN, Data(TOWN, "\"warInfo\": null", "\"warInfo\": {\"warId\": 7, \"participantStatus\": 1, \"time\": 0}"));
+        Town(TOWN, Game.Data(TOWN, "\"warInfo\": null", "\"warInfo\": {\"warId\": 7, \"participantStatus\": 1, \"time\": 0}"));
         Game.WaitFor("[button \"苏晴\"]");
         Click("苏晴", "== BattleSceneController");
-        Sent("GET /war/get-battle?id=7&replayId=902");
+        Game.Received("GET /war/get-battle?id=7&replayId=902");
         Host.Speed = 16;
         Game.WaitFor("== WarSceneController", 120);
         Host.Speed = 4;
@@ -629,10 +557,10 @@ public class GuildTests
     {
         Town();
         Click("TownButton(Clone)", "== GuildSceneController");
-        Sent("GET /quest/home");
+        Game.Received("GET /quest/home");
         Game.WaitFor("苍穹之翼");
         Click("guildTownButton", "canvas/Guardhouse2 ");
         Click("quitAndStartQuestButton", "== QuestSceneController");
-        Sent("GET /guild-building/start-quest");
+        Game.Received("GET /guild-building/start-quest");
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,94 +12,13 @@ using Xunit;
 /// </summary>
 public class HomeTests
 {
-    static LomGameServer.GameServer own;
-    static StringWriter ownLog;
-    static int ownPort;
-
-    // Starts the game as Game.Start does, against a private stand-in server on a copy of the data
-    // with some files replaced (path under data/, JSON, ...); what it received is in ownLog.
-    static void StartWith(params string[] fileAndJson)
-    {
-        own?.Stop();
-        string src = Path.Combine(AppContext.BaseDirectory, "data");
-        string dir = Path.Combine(Path.GetTempPath(), "lom-home-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(dir, Path.GetRelativePath(src, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        for (int i = 0; i < fileAndJson.Length; i += 2)
-        {
-            File.WriteAllText(Path.Combine(dir, fileAndJson[i]), fileAndJson[i + 1]);
-        }
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        ownPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ownLog = new StringWriter();
-        own = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(ownLog) };
-        own.Start(ownPort);
-        Environment.SetEnvironmentVariable("LOM_DATA_PATH", Path.Combine(Path.GetTempPath(), "lom-test-" + Guid.NewGuid().ToString("N")));
-        Host.Speed = 4;
-        Play.Start("127.0.0.1:" + ownPort);
-    }
-
-    // From the splash of a started game: past the server-list alert, then Enter.
-    static void Enter()
-    {
-        Game.WaitFor("网络错误!");
-        Game.Run("click confirmButton");
-        Game.WaitFor("options: stand-in");
-        Game.Run("click enterButton");
-    }
-
-    static string LoginWith(params string[] fileAndJson)
-    {
-        StartWith(fileAndJson);
-        Enter();
-        return Game.WaitFor("== MainSceneController");
-    }
-
-    // Closes the unread notice that opens over the main screen.
-    static void CloseNotice()
-    {
-        Game.WaitFor("\"1/3\"");
-        Game.Run("click closeButton");
-        WaitUntilGone("NoticeSceneController");
-    }
-
-    // The private server logs a request once it has answered it.
-    static void AssertReceived(string line)
-    {
-        for (int i = 0; i < 40 && !ownLog.ToString().Contains(line); i++)
-        {
-            Host.Wait(0.25f);
-        }
-        Assert.Contains(line, ownLog.ToString());
-    }
-
     static string TaskAnswer(int status) =>
         "{\"status\":0,\"data\":{\"status\":" + status + ",\"questStory\":{\"id\":3,\"storyScenes\":[{\"title\":\"调查北方森林里的狼群\",\"x\":5,\"y\":6,\"dialogs\":[]}]}}}";
-
-    static string LoginJson(string from, string to) =>
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user", "login.json")).Replace(from, to);
-
-    static string WaitUntilGone(string text)
-    {
-        for (int i = 0; i < 80 && Host.Screen().Contains(text); i++)
-        {
-            Host.Wait(0.25f);
-        }
-        string screen = Host.Screen();
-        Assert.DoesNotContain(text, screen);
-        return screen;
-    }
 
     // From the main screen, once its gears have loaded.
     static string OpenPlayerInfo()
     {
-        CloseNotice();
+        Game.CloseNotice();
         Game.Run("click CardAvatar");
         return Game.WaitFor("[input \"林风\"]");
     }
@@ -132,11 +49,11 @@ public class HomeTests
     [InlineData("storeroom", "StoreroomSceneController")]
     public void TappingABuildingOpensItsScreen(string building, string scene)
     {
-        LoginWith();
-        CloseNotice();
+        Game.Login();
+        Game.CloseNotice();
         Game.Run("click " + building);
         Game.WaitFor("== " + scene);
-        Assert.Equal(building == "gate", ownLog.ToString().Contains("GET /quest/start -> 200"));
+        Assert.Equal(building == "gate", Game.Requests.Contains("GET /quest/start -> 200"));
     }
 
     [Theory]
@@ -144,8 +61,8 @@ public class HomeTests
     [InlineData(4, 5)]
     public void GuideStepsLetOnlyTheHighlightedBuildingThrough(int guideIndex, int indexAfterQuestStart)
     {
-        LoginWith("msg/get.json", TaskAnswer((int)UserTaskStatus.Started),
-            "user/login.json", LoginJson("\"userGuideIndex\": 9", "\"userGuideIndex\": " + guideIndex));
+        Game.Login("msg/get.json", TaskAnswer((int)UserTaskStatus.Started),
+            "user/login.json", Game.Data("user/login.json", "\"userGuideIndex\": 9", "\"userGuideIndex\": " + guideIndex));
         Game.WaitFor("点击出城，开始执行任务！");
         Assert.Equal("gate", UnityEngine.Object.FindObjectOfType<UserGuideMask>().TouchSprite.name);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UserGuideGlove>());
@@ -162,14 +79,14 @@ public class HomeTests
     [InlineData("{\"status\":1,\"data\":0}", "出错了！")]
     public void ANewTaskIsOfferedAndAccepted(string acceptAnswer, string alert)
     {
-        LoginWith("msg/get.json", TaskAnswer((int)UserTaskStatus.Ready), "task/accept.json", acceptAnswer);
+        Game.Login("msg/get.json", TaskAnswer((int)UserTaskStatus.Ready), "task/accept.json", acceptAnswer);
         string screen = Game.WaitFor("\"新任务\"");
         Assert.Contains("调查北方森林里的狼群", screen);
         Game.Run("click 接受任务");
-        AssertReceived("GET /task/accept -> 200");
+        Game.Received("GET /task/accept -> 200");
         if (alert == null)
         {
-            WaitUntilGone("TaskGuideSceneController");
+            Game.WaitUntilGone("TaskGuideSceneController");
             Assert.Equal(UserTaskStatus.Started, QuestTaskDao.TASK.status);
         }
         else
@@ -181,9 +98,9 @@ public class HomeTests
     [Fact]
     public void AFinishedTaskShowsItsRewardsAddsThemAndCompletes()
     {
-        LoginWith("msg/get.json", TaskAnswer((int)UserTaskStatus.Finished));
+        Game.Login("msg/get.json", TaskAnswer((int)UserTaskStatus.Finished));
         string screen = Game.WaitFor("任务完成！你获得了以下奖励：");
-        AssertReceived("GET /task-reward/list-json?taskId=3 -> 200");
+        Game.Received("GET /task-reward/list-json?taskId=3 -> 200");
         Assert.Contains("\"×50\"", screen);
         Assert.Contains("\"×20\"", screen);
         Assert.Contains("\"×10\"", screen);
@@ -192,8 +109,8 @@ public class HomeTests
         Game.Run("click 确定");
         // completed: the task ends and the unread notice opens
         Assert.Contains("== NoticeSceneController", Game.WaitFor("冬季版本更新公告"));
-        AssertReceived("GET /task/complete-task -> 200");
-        CloseNotice();
+        Game.Received("GET /task/complete-task -> 200");
+        Game.CloseNotice();
         Game.WaitFor("\"106/150\"");
     }
 
@@ -213,7 +130,7 @@ public class HomeTests
         Game.Run("click previousButton");
         Assert.Contains("\"1/3\"", Game.Run("screen"));
         Game.Run("click closeButton");
-        WaitUntilGone("NoticeSceneController");
+        Game.WaitUntilGone("NoticeSceneController");
         Game.Run("click smallMsgSprite");
         Assert.Contains("冬季版本更新公告", Game.WaitFor("== NoticeSceneController"));
     }
@@ -226,7 +143,7 @@ public class HomeTests
         Game.Run("type InputField 风之子");
         Assert.Contains("改名将会花费100钻石", Game.WaitFor("== ConfirmSceneController"));
         Game.Run("click 取消");
-        Assert.Contains("[input \"林风\"]", WaitUntilGone("ConfirmSceneController"));
+        Assert.Contains("[input \"林风\"]", Game.WaitUntilGone("ConfirmSceneController"));
         Game.Run("type InputField 风之子");
         Game.WaitFor("== ConfirmSceneController");
         Game.Run("click 确定");
@@ -240,19 +157,19 @@ public class HomeTests
     [InlineData(2, "钻石不足！")]
     public void TheFirstRenameIsFreeAndRefusalsAlert(int saveStatus, string alert)
     {
-        LoginWith("user/login.json", LoginJson("\"nameChanged\": true", "\"nameChanged\": false"),
+        Game.Login("user/login.json", Game.Data("user/login.json", "\"nameChanged\": true", "\"nameChanged\": false"),
             "user/save-user-info.json", "{\"status\":" + saveStatus + ",\"data\":0}");
         OpenPlayerInfo();
         Game.Run("type InputField 风之子");
         string screen = Game.WaitFor(alert ?? "[input \"风之子\"]");
         Assert.DoesNotContain("ConfirmSceneController", screen);
         Assert.Contains("rechargeSprite/text  \"520\"", screen);
-        AssertReceived("POST /user/save-user-info -> 200 jsonMsg={\"name\":\"%e9%a3%8e%e4%b9%8b%e5%ad%90\"}");
+        Game.Received("POST /user/save-user-info -> 200 jsonMsg={\"name\":\"%e9%a3%8e%e4%b9%8b%e5%ad%90\"}");
         Assert.Equal(alert == null, GameUserSession.Instance.sessionUser.nameChanged);
         if (alert != null)
         {
             Game.Run("click confirmButton");
-            Assert.Contains("[input \"林风\"]", WaitUntilGone(alert));
+            Assert.Contains("[input \"林风\"]", Game.WaitUntilGone(alert));
         }
     }
 
@@ -305,7 +222,7 @@ public class HomeTests
         Game.WaitFor("你想做什么？");
         Game.Run("type 你想做什么？ <HIDDEN_SERVER_PASSWORD>");
         Game.Run("click 确定");
-        WaitUntilGone("PlayerInfoSceneController");
+        Game.WaitUntilGone("PlayerInfoSceneController");
         // the next launch lists the hidden servers
         Play.Start("127.0.0.1:" + Game.Port);
         Game.WaitFor("网络错误!");
@@ -330,7 +247,7 @@ public class HomeTests
         Game.Start();
         LomConfigFactory.Instance.setValue(UserDao.USER_TOKEN_KEY, "newbie");
         AudioLog.Entries.Clear();
-        Enter();
+        Game.Enter();
         Game.WaitFor("== PrefaceSceneController");
         Host.Speed = 16;
         string screen = Game.WaitFor("== MainSceneController");
@@ -344,7 +261,7 @@ public class HomeTests
     {
         Game.Start();
         LomConfigFactory.Instance.setValue(UserDao.USER_TOKEN_KEY, "banned");
-        Enter();
+        Game.Enter();
         string screen = Game.WaitFor("你已被禁止登陆，解封时间2027-01-01");
         Assert.Contains("== SplashSceneController", screen);
         Game.Run("click confirmButton");
@@ -355,7 +272,7 @@ public class HomeTests
     public void AShortPauseKeepsTheSessionAndALongOneEndsIt()
     {
         Game.Login();
-        CloseNotice();
+        Game.CloseNotice();
         Host.Pause(true);
         Host.Pause(false);
         Host.Wait(0.5f);
@@ -372,22 +289,22 @@ public class HomeTests
         Game.Run("click confirmButton");
         // back to the start
         Game.WaitFor("== SplashSceneController");
-        Enter();
+        Game.Enter();
         Game.WaitFor("== MainSceneController");
     }
 
     [Fact]
     public void AnErrorLogIsSentAtTheNextLaunch()
     {
-        StartWith();
+        Game.Start();
         Game.WaitFor("网络错误!");
         Debug.LogError("测试崩溃");
         string crashLog = Path.Combine(Application.persistentDataPath, "crashLog.txt");
         Assert.Contains("测试崩溃", File.ReadAllText(crashLog));
-        Assert.DoesNotContain("/report/crash", ownLog.ToString());
-        Play.Start("127.0.0.1:" + ownPort);
+        Assert.DoesNotContain("/report/crash", Game.Requests);
+        Play.Start("127.0.0.1:" + Game.Port);
         Game.WaitFor("网络错误!");
-        AssertReceived("POST /report/crash -> 200 jsonMsg={\"exception\":\"测试崩溃");
+        Game.Received("POST /report/crash -> 200 jsonMsg={\"exception\":\"测试崩溃");
         Assert.False(File.Exists(crashLog));
     }
 

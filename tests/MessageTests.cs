@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -14,72 +11,11 @@ using Xunit;
 /// </summary>
 public class MessageTests
 {
-    static StringWriter ownLog;
-    static string ownData;
-    static int ownPort;
-
-    // Logs in against a private stand-in server on a copy of the data, some files replaced (path
-    // under data/, JSON, ...), so that chat lines sent here stay here and ownLog holds what it got;
-    // then closes the unread notice over the main screen.
-    // (A server of an earlier test is left running: stopping it would drop the chat connection
-    // of that game, whose reconnect could then catch the new one.)
-    static string Home(params string[] fileAndJson)
+    // Logs in (some data files replaced) and closes the unread notice over the main screen.
+    static void Home(params string[] fileAndJson)
     {
-        string src = Path.Combine(AppContext.BaseDirectory, "data");
-        ownData = Path.Combine(Path.GetTempPath(), "lom-msg-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(ownData, Path.GetRelativePath(src, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        for (int i = 0; i < fileAndJson.Length; i += 2)
-        {
-            File.WriteAllText(Path.Combine(ownData, fileAndJson[i]), fileAndJson[i + 1]);
-        }
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        ownPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ownLog = new StringWriter();
-        new LomGameServer.GameServer(ownData) { log = TextWriter.Synchronized(ownLog) }.Start(ownPort);
-        Environment.SetEnvironmentVariable("LOM_DATA_PATH", Path.Combine(Path.GetTempPath(), "lom-test-" + Guid.NewGuid().ToString("N")));
-        Host.Speed = 4;
-        Play.Start("127.0.0.1:" + ownPort);
-        Game.WaitFor("网络错误!");
-        Do("click confirmButton");
-        Game.WaitFor("options: stand-in");
-        Do("click enterButton");
-        Game.WaitFor("冬季版本更新公告");
-        Do("click NoticeSceneController/canvas/BaseDialogFrame/closeButton");
-        return WaitUntilGone("== NoticeSceneController");
-    }
-
-    // Runs a command that must find its target and act on it; a button not there yet, not yet
-    // hooked up or paused by a request is tried again for a few seconds.
-    static string Do(string command)
-    {
-        string done = Game.Run(command);
-        for (int i = 0; i < 40 && !Acted(done); i++)
-        {
-            Host.Wait(0.25f);
-            done = Game.Run(command);
-        }
-        Assert.True(Acted(done), command + ": " + done);
-        return done;
-    }
-
-    static bool Acted(string done) => !done.StartsWith("no ") && !done.StartsWith("only ") && !done.Contains("not interactable") && !done.StartsWith("pressed");
-
-    static string WaitUntilGone(string text)
-    {
-        for (int i = 0; i < 80 && Host.Screen().Contains(text); i++)
-        {
-            Host.Wait(0.25f);
-        }
-        string screen = Host.Screen();
-        Assert.DoesNotContain(text, screen);
-        return screen;
+        Game.Login(fileAndJson);
+        Game.CloseNotice();
     }
 
     // Opens the mailbox at its System tab, then the given tab, and waits for a mail of it.
@@ -89,7 +25,7 @@ public class MessageTests
         string screen = Game.WaitFor("冬季版本维护补偿");
         if (tab != null)
         {
-            Do("click " + tab);
+            Game.Do("click " + tab);
             screen = Game.WaitFor(shows);
         }
         return screen;
@@ -98,7 +34,7 @@ public class MessageTests
     // Opens the n-th mail of the list shown.
     static string Read(int n)
     {
-        Do("click MailTouchArea(Clone)#" + n);
+        Game.Do("click MailTouchArea(Clone)#" + n);
         return Game.WaitFor("MailDetailsSceneController/subjectText");
     }
 
@@ -107,7 +43,7 @@ public class MessageTests
         Game.Run("click guild");
         // (after the info tab has its guild: a tap on the town while that request runs can get lost)
         Game.WaitFor("会   长 ：");
-        Do("click guildTownButton");
+        Game.Do("click guildTownButton");
         // the red envelope button, added last, hooks itself up a frame later
         Game.WaitFor("quitAndStartQuestButton");
         Host.Wait(0.25f);
@@ -130,14 +66,14 @@ public class MessageTests
 
         // scrolling to the end of the list fetches the next page after the rows shown
         Host.Wait(2);
-        Do("drag row3 coinText");
+        Game.Do("drag row3 coinText");
         screen = Game.WaitFor("服务器合并公告");
         Assert.Contains("实名认证提醒", screen);
         Assert.Contains("冬季版本维护补偿", screen);
-        Assert.Contains("GET /mail/list?start=4&type=System -> 200", ownLog.ToString());
+        Assert.Contains("GET /mail/list?start=4&type=System -> 200", Game.Requests);
 
         // another tab shows only its own mails; the delete buttons work on System and Guild only
-        Do("click itemRewardMail");
+        Game.Do("click itemRewardMail");
         screen = Game.WaitFor("竞技场排名奖励");
         Assert.DoesNotContain("冬季版本维护补偿", screen);
         Assert.Contains("[toggle \"(2)\" off]", Tab(screen, "itemSystemMail"));
@@ -158,11 +94,11 @@ public class MessageTests
         Assert.Contains("亲爱的勇者，维护已完成，补偿钻石已发放到你的账户。", screen);
         Assert.Contains("[toggle \"(1)\" on disabled]", Tab(screen, "itemSystemMail"));
 
-        Do("click MailDetailsSceneController/closeButton");
-        WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click MailDetailsSceneController/closeButton");
+        Game.WaitUntilGone("== MailDetailsSceneController");
         Read(1);
-        Do("click MailDetailsSceneController/closeButton");
-        screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click MailDetailsSceneController/closeButton");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.Contains("[toggle \"(1)\" on]", Tab(screen, "itemSystemMail"));
         // a plain mail stays in the list
         Assert.Contains("冬季版本维护补偿", screen);
@@ -174,43 +110,41 @@ public class MessageTests
         Home();
         Mailbox("itemBidMail", "竞拍成功");
         Read(1);
-        Do("click 领取");
-        string screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click 领取");
+        string screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.DoesNotContain("竞拍成功", screen);
         Assert.Contains("[toggle \"\" on]", Tab(screen, "itemBidMail"));
 
         // too few guild coins for the fine: the code's own message, and the mail stays open
         screen = Read(2);
         Assert.Contains("需缴纳罚金 800 公会贡献币", screen);
-        Do("click 缴纳罚金");
+        Game.Do("click 缴纳罚金");
         Game.WaitFor("公会贡献币不足！");
-        Do("click confirmButton");
-        screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.Contains("== MailDetailsSceneController", screen);
-        Do("click MailDetailsSceneController/closeButton");
-        WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click MailDetailsSceneController/closeButton");
+        Game.WaitUntilGone("== MailDetailsSceneController");
 
         Read(1);
-        Do("click 缴纳罚金");
-        screen = WaitUntilGone("== MailDetailsSceneController");
-        Assert.Equal(1, Count(screen, "竞拍违约罚金"));
+        Game.Do("click 缴纳罚金");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
+        Assert.Equal(1, Game.Count(screen, "竞拍违约罚金"));
 
-        Do("click itemRewardMail");
+        Game.Do("click itemRewardMail");
         Game.WaitFor("连胜奖励");
         Read(1);
-        Do("click 领取奖励");
-        screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click 领取奖励");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.Contains("连胜奖励", screen);
         Assert.Contains("[toggle \"\" on]", Tab(screen, "itemRewardMail"));
-        string log = ownLog.ToString();
+        string log = Game.Requests;
         Assert.Contains("GET /mail/receive-bid?id=301 -> 200", log);
         Assert.Contains("GET /mail/pay-bid-fine?id=303 -> 200", log);
         Assert.Contains("GET /mail/pay-bid-fine?id=302 -> 200", log);
         Assert.Contains("GET /mail/receive-reward?id=401 -> 200", log);
-        Assert.Equal(2, Count(Host.Screen(), "MailTouchArea"));
+        Assert.Equal(2, Game.Count(Host.Screen(), "MailTouchArea"));
     }
-
-    static int Count(string text, string part) => text.Split(part).Length - 1;
 
     [Fact]
     public void GuildApplicationsAndAllyInvitationsAreAnswered()
@@ -219,40 +153,40 @@ public class MessageTests
         Mailbox("itemGuildMail", "入会申请");
         string screen = Read(1);
         Assert.Contains("玩家赵云（身价980）申请加入公会苍穹之翼！", screen);
-        Do("click 批准");
+        Game.Do("click 批准");
         Game.WaitFor("已批准！");
-        Do("click confirmButton");
-        screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click confirmButton");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.DoesNotContain("入会申请", screen);
 
         screen = Read(1);
         Assert.Contains("公会星辰公会（公会总身价56000）邀请你加入公会！", screen);
-        Do("click 拒绝");
+        Game.Do("click 拒绝");
         Game.WaitFor("已拒绝！");
-        Do("click confirmButton");
-        screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click confirmButton");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.DoesNotContain("公会邀请", screen);
 
         // the ally's gift, then the cost to accept (from the config); cancelling sends nothing
         screen = Read(1);
         Assert.Contains("如果接受同盟请求，你的公会将会获赠以下资源", screen);
         Assert.Contains("\"x 300\"", screen);
-        Do("click 接受");
+        Game.Do("click 接受");
         screen = Game.WaitFor("加入同盟需要花费如下资源");
         Assert.Contains("加入同盟需要花费如下资源", screen);
-        Do("click 取消");
-        WaitUntilGone("== GuildResourceUseSceneController");
-        Assert.DoesNotContain("invite-ally-accept", ownLog.ToString());
-        Do("click 接受");
+        Game.Do("click 取消");
+        Game.WaitUntilGone("== GuildResourceUseSceneController");
+        Assert.DoesNotContain("invite-ally-accept", Game.Requests);
+        Game.Do("click 接受");
         Game.WaitFor("加入同盟需要花费如下资源");
-        Do("click 确定");
+        Game.Do("click 确定");
         Game.WaitFor("已接受！");
-        Do("click confirmButton");
-        screen = WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click confirmButton");
+        screen = Game.WaitUntilGone("== MailDetailsSceneController");
         Assert.DoesNotContain("同盟邀请", screen);
         Assert.Contains("公会每日支出", screen);
 
-        string log = ownLog.ToString();
+        string log = Game.Requests;
         Assert.Contains("GET /guild/approve-join?id=31&mailId=201 -> 200", log);
         Assert.Contains("GET /guild/reject-invite?id=32&mailId=202 -> 200", log);
         Assert.Contains("GET /war/invite-ally-accept?id=203 -> 200", log);
@@ -266,15 +200,15 @@ public class MessageTests
         Home(file, json);
         Mailbox("itemGuildMail", "入会申请");
         Read(3);
-        Do(confirm == null ? "click 拒绝" : "click 接受");
+        Game.Do(confirm == null ? "click 拒绝" : "click 接受");
         if (confirm != null)
         {
             Game.WaitFor("加入同盟需要花费如下资源");
-            Do(confirm);
+            Game.Do(confirm);
         }
         Game.WaitFor(message);
-        Do("click confirmButton");
-        string screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        string screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.Contains("subjectText  \"主题：同盟邀请\"", screen);
     }
 
@@ -287,22 +221,22 @@ public class MessageTests
         Assert.Contains("苏晴会长，今日公会收集了", screen);
         Assert.Contains("\"x 1200\"", screen);
         Assert.Contains("公会支出工资为       x 350   （其中有12人完成了每日公会任务", screen);
-        Do("click MailDetailsSceneController/closeButton");
-        WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click MailDetailsSceneController/closeButton");
+        Game.WaitUntilGone("== MailDetailsSceneController");
         screen = Read(5);
         Assert.Contains("\"x 150\"", screen);
-        Do("click MailDetailsSceneController/closeButton");
-        WaitUntilGone("== MailDetailsSceneController");
+        Game.Do("click MailDetailsSceneController/closeButton");
+        Game.WaitUntilGone("== MailDetailsSceneController");
 
-        Do("click itemSystemMail");
+        Game.Do("click itemSystemMail");
         Game.WaitFor("埋伏战报");
         screen = Read(3);
         Assert.Contains("\"战利品：\"", screen);
         Assert.Contains("\"×120\"", screen);
-        Do("click 领取");
+        Game.Do("click 领取");
         screen = Game.WaitFor("[button \"已领取\" disabled]");
         Assert.Contains("== MailDetailsSceneController", screen);
-        Assert.Contains("GET /mine/receive-ambush-reward?id=103 -> 200", ownLog.ToString());
+        Assert.Contains("GET /mine/receive-ambush-reward?id=103 -> 200", Game.Requests);
     }
 
     [Fact]
@@ -311,42 +245,42 @@ public class MessageTests
         Home();
         Mailbox();
         // nothing ticked: the code's message, and nothing is sent
-        Do("click delButton");
-        Do("click 确定");
+        Game.Do("click delButton");
+        Game.Do("click 确定");
         Game.WaitFor("没有邮件可删除！");
-        Do("click confirmButton");
-        WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        Game.WaitUntilGone("== AlertSceneController");
 
-        Do("click MailTick(Clone)");
-        Do("click MailTick(Clone)#4");
-        Do("click delButton");
-        Do("click 确定");
+        Game.Do("click MailTick(Clone)");
+        Game.Do("click MailTick(Clone)#4");
+        Game.Do("click delButton");
+        Game.Do("click 确定");
         Game.WaitFor("删除成功！");
-        Do("click confirmButton");
-        string screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        string screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.DoesNotContain("冬季版本维护补偿", screen);
         Assert.DoesNotContain("欢迎来到大陆", screen);
         Assert.Contains("埋伏战报", screen);
         // one of the two was unread
         Assert.Contains("[toggle \"(1)\" on]", Tab(screen, "itemSystemMail"));
-        Assert.Contains("POST /mail/del-user-mails -> 200 jsonMsg=[101,104]", ownLog.ToString());
+        Assert.Contains("POST /mail/del-user-mails -> 200 jsonMsg=[101,104]", Game.Requests);
 
         // a cancelled confirm does nothing; a confirmed one empties the tab and its count
-        Do("click delAllButton");
-        Do("click 取消");
-        WaitUntilGone("== ConfirmSceneController");
+        Game.Do("click delAllButton");
+        Game.Do("click 取消");
+        Game.WaitUntilGone("== ConfirmSceneController");
         Assert.Contains("埋伏战报", Host.Screen());
-        Do("click delAllButton");
-        Do("click 确定");
+        Game.Do("click delAllButton");
+        Game.Do("click 确定");
         Game.WaitFor("删除成功！");
-        Do("click confirmButton");
-        screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.DoesNotContain("MailTouchArea", screen);
         Assert.Contains("[toggle \"\" on]", Tab(screen, "itemSystemMail"));
-        string log = ownLog.ToString();
+        string log = Game.Requests;
         Assert.Contains("GET /mail/del-all-by-type?type=System -> 200", log);
-        Assert.Equal(1, Count(log, "del-all-by-type"));
-        Assert.Equal(1, Count(log, "del-user-mails"));
+        Assert.Equal(1, Game.Count(log, "del-all-by-type"));
+        Assert.Equal(1, Game.Count(log, "del-user-mails"));
     }
 
     [Fact]
@@ -354,11 +288,11 @@ public class MessageTests
     {
         Home("mail/del-all-by-type.json", "{\"status\":1}");
         Mailbox();
-        Do("click delAllButton");
-        Do("click 确定");
+        Game.Do("click delAllButton");
+        Game.Do("click 确定");
         Game.WaitFor("删除失败！");
-        Do("click confirmButton");
-        string screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        string screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.Contains("冬季版本维护补偿", screen);
         Assert.Contains("[toggle \"(2)\" on]", Tab(screen, "itemSystemMail"));
     }
@@ -384,22 +318,22 @@ public class MessageTests
     {
         string screen = Game.WaitFor("chatText1  \"Alice: Anyo...\"");
         Assert.Contains("chatText2  \"老王: 收到...\"", screen);
-        Do("click openButton");
+        Game.Do("click openButton");
         screen = Game.WaitFor("contentText  \"Anyone up for the dungeon run?\"");
         // the history, oldest first, one MessageBox row each
         int su = screen.IndexOf("nameText  \"苏晴\""), wang = screen.IndexOf("nameText  \"老王\""), alice = screen.IndexOf("nameText  \"Alice\"");
         Assert.True(su > 0 && su < wang && wang < alice, screen);
         Assert.Contains("contentText  \"Anyone up for the dungeon run?\"", screen);
 
-        Do("type inputField 大家好");
-        Do("click sendButton");
+        Game.Do("type inputField 大家好");
+        Game.Do("click sendButton");
         screen = Game.WaitFor("contentText  \"大家好\"");
         Assert.Contains("nameText  \"林风\"", screen);
         Assert.Contains("inputField  [input \"\"]", screen);
-        Assert.Contains("chat {\"type\":0,\"data\":\"大家好\"}", ownLog.ToString());
+        Assert.Contains("chat {\"type\":0,\"data\":\"大家好\"}", Game.Requests);
 
-        Do("click ChatSceneController/closeButton");
-        screen = WaitUntilGone("== ChatSceneController");
+        Game.Do("click ChatSceneController/closeButton");
+        screen = Game.WaitUntilGone("== ChatSceneController");
         Assert.Contains("chatText1  \"林风: 大家好\"", screen);
         Assert.Contains("chatText2  \"Alice: Anyo...\"", screen);
     });
@@ -407,9 +341,9 @@ public class MessageTests
     [Fact]
     public void AnotherPlayersLineArrivesAndADroppedChatReconnectsOnResume() => Chat(() =>
     {
-        Do("click openButton");
+        Game.Do("click openButton");
         Game.WaitFor("contentText  \"Anyone up for the dungeon run?\"");
-        using (WebSocket other = new WebSocket("ws://127.0.0.1:" + ownPort + "/chat"))
+        using (WebSocket other = new WebSocket("ws://127.0.0.1:" + Game.Port + "/chat"))
         {
             other.SetCredentials("u20002", "t", true);
             other.Connect();
@@ -433,10 +367,10 @@ public class MessageTests
             {
                 Host.Wait(0.25f);
             }
-            Do("type inputField 我回来了");
-            Do("click sendButton");
+            Game.Do("type inputField 我回来了");
+            Game.Do("click sendButton");
             screen = Game.WaitFor("contentText  \"我回来了\"");
-            Assert.Contains("chat {\"type\":0,\"data\":\"我回来了\"}", ownLog.ToString());
+            Assert.Contains("chat {\"type\":0,\"data\":\"我回来了\"}", Game.Requests);
         }
     });
 
@@ -445,7 +379,7 @@ public class MessageTests
     {
         Home();
         GuildTown();
-        Do("click redEnvelopebutton");
+        Game.Do("click redEnvelopebutton");
         string screen = Game.WaitFor("rechargeDescText");
         Assert.DoesNotContain("redEnvelopebutton", screen);
         Assert.Contains("rechargeUserText  \"苏晴\"", screen);
@@ -456,13 +390,13 @@ public class MessageTests
         Assert.DoesNotContain("林风 抢到了", screen);
         // the own share is credited to the diamonds once
         Assert.Contains("GuildBuildingSceneController/rechargeSprite/text  \"540\"", screen);
-        Assert.Contains("GET /redEnvelope/grab?id=7 -> 200", ownLog.ToString());
+        Assert.Contains("GET /redEnvelope/grab?id=7 -> 200", Game.Requests);
 
         screen = Game.WaitFor("Alice 抢到了 8钻石");
         Assert.Contains("GuildBuildingSceneController/rechargeSprite/text  \"540\"", screen);
-        Assert.Contains("GET /redEnvelope/check-details?id=7 -> 200", ownLog.ToString());
-        Do("click RedEnvelopeSceneController/canvas");
-        WaitUntilGone("== RedEnvelopeSceneController");
+        Assert.Contains("GET /redEnvelope/check-details?id=7 -> 200", Game.Requests);
+        Game.Do("click RedEnvelopeSceneController/canvas");
+        Game.WaitUntilGone("== RedEnvelopeSceneController");
     }
 
     [Theory]
@@ -473,10 +407,10 @@ public class MessageTests
     {
         Home("redEnvelope/grab.json", "{\"status\":" + status + "}");
         GuildTown();
-        Do("click redEnvelopebutton");
+        Game.Do("click redEnvelopebutton");
         Game.WaitFor(message);
-        Do("click confirmButton");
-        string screen = WaitUntilGone("== AlertSceneController");
+        Game.Do("click confirmButton");
+        string screen = Game.WaitUntilGone("== AlertSceneController");
         Assert.DoesNotContain("redEnvelopebutton", screen);
         Assert.DoesNotContain("== RedEnvelopeSceneController", screen);
     }

@@ -17,8 +17,7 @@ public class MineDungeonTests
         Game.Login();
         // the walks take game time: run it faster
         Host.Speed = 10;
-        See("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
         Game.Run("click gate");
         // the map takes taps once it is drawn and its notice request is answered
         See("普罗托兰之门");
@@ -207,6 +206,19 @@ public class MineDungeonTests
     }
 
     [Fact]
+    public void APlayerLeftInTheDungeonStartsThereAndGoesBackToTheQuestMap()
+    {
+        Game.Start("user/login.json", Game.Data("user/login.json", "\"questMode\": 0", "\"questMode\": 1"));
+        Game.Enter();
+        Assert.Contains("== DungeonSceneController", See("地牢一层入口"));
+        See("DungeonSceneController/townButton  [button \"\"]");
+        Game.Run("click townButton");
+        Game.Run("click 确定");
+        // the splash laid the main screen and the quest map beneath the dungeon
+        See("普罗托兰之门");
+    }
+
+    [Fact]
     public void TheDungeonGateSpendsAKeyAndOpensTheFirstFloor()
     {
         QuestMap();
@@ -272,13 +284,20 @@ public class MineDungeonTests
         Walk("地牢一层入口", "这个据点已废弃！");
         Game.Run("click confirmButton");
 
-        DungeonSceneController floor = Object.FindObjectOfType<DungeonSceneController>();
+        DungeonSceneController floor = UnityEngine.Object.FindObjectOfType<DungeonSceneController>();
         Walk("地牢一层据点", "\"70/150\"");
         // the teleport replaces the floor with the next one
         See("townButton  [button \"\"]");
-        DungeonSceneController next = Object.FindObjectOfType<DungeonSceneController>();
+        DungeonSceneController next = UnityEngine.Object.FindObjectOfType<DungeonSceneController>();
         Assert.NotNull(next);
         Assert.NotSame(floor, next);
+    }
+
+    [Fact]
+    public void TheMercenaryCampTileOpensTheCamp()
+    {
+        Dungeon();
+        Walk("MercampSprite(Clone)", "MercenaryCampSceneController/partyButton");
     }
 
     [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -12,8 +11,7 @@ public class QuestTests
     static string QuestMap()
     {
         Game.Login();
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
         Game.Run("click gate");
         Game.WaitFor("普罗托兰之门");
         // the map's own first request (/notice/user-notice-info) pauses it for a moment
@@ -52,15 +50,6 @@ public class QuestTests
             }
         }
         return null;
-    }
-
-    static void WaitGone(string text)
-    {
-        for (int i = 0; Game.Run("screen").Contains(text); i++)
-        {
-            Assert.True(i < 40, text + " stayed on the screen");
-            Game.Run("wait 0.25");
-        }
     }
 
     static string Stamina(string screen) => Line(screen, "QuestSceneController/staminaBox/CommonStick(Clone)/valueText");
@@ -164,7 +153,7 @@ public class QuestTests
         screen = Game.WaitFor("\"你被对手击败！\"");
         Assert.Contains("QuestBattleResultSceneController/optionResultText  \"失败\"", screen);
         Game.Run("click confirmButton");
-        WaitGone("QuestBattleResultSceneController");
+        Game.WaitUntilGone("QuestBattleResultSceneController");
         screen = Ready();
         Assert.DoesNotContain("QuestEnemySceneController", screen);
         Assert.Equal("\"12800\"", Line(screen, "QuestSceneController/cointText"));
@@ -224,7 +213,7 @@ public class QuestTests
             }
             Game.WaitFor("[button \"使用\"]");
             Game.Run("click 使用");
-            WaitGone("UseStaminaSceneController");
+            Game.WaitUntilGone("UseStaminaSceneController");
             Assert.Equal(stored - 1, GameUserSession.Instance.userStoreroom.stamina);
         }
         string screen = Game.WaitFor("购买并使用");
@@ -328,8 +317,7 @@ public class QuestTests
     public void MissingCoinsCannotBeBoughtWithoutDiamondsAndClosingBuysNothing()
     {
         Game.Login();
-        Game.WaitFor("冬季版本更新公告");
-        Game.Run("click closeButton");
+        Game.CloseNotice();
         Game.Run("click trainingCamp");
         Game.WaitFor("partyHpText1  \"4366\"");
         Game.Run("click upgradeButton");
@@ -349,7 +337,7 @@ public class QuestTests
         Game.WaitFor("钻石不足！");
         Game.Run("click confirmButton");
         Game.Run("click closeButton");
-        WaitGone("UseCoinSceneController");
+        Game.WaitUntilGone("UseCoinSceneController");
         Assert.Equal(150, props.coin);
         Assert.Contains("== CardEvolutionSceneController", Game.Run("screen"));
     }
@@ -365,20 +353,10 @@ public class QuestTests
     // Logs in with the story task ready, accepts it and goes to the quest map.
     static string QuestMapWithTask(Action<string> run)
     {
-        string file = Path.Combine(AppContext.BaseDirectory, "data", "msg", "get.json");
-        string saved = File.ReadAllText(file);
-        File.WriteAllText(file, READY_TASK);
-        try
-        {
-            Game.Login();
-            Game.WaitFor("剿灭山贼");
-        }
-        finally
-        {
-            File.WriteAllText(file, saved);
-        }
+        Game.Login("msg/get.json", READY_TASK);
+        Game.WaitFor("剿灭山贼");
         Game.Run("click 接受任务");
-        WaitGone("TaskGuideSceneController");
+        Game.WaitUntilGone("TaskGuideSceneController");
         Game.Run("click gate");
         Game.WaitFor("普罗托兰之门");
         Game.Run("wait 1");

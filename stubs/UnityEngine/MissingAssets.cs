@@ -17,7 +17,7 @@ namespace UnityEngine
         // component from the object or an ancestor, or leaves the field empty; "name@x,y" sits at that
         // local position (other objects made here at their parent's origin); "name@screen" is an area
         // that covers the whole screen (a collider that every point hits, as the map scenes' touch
-        // area). "Type": the first child of the object carrying that component.
+        // area). "Type": the first child of the object carrying that component (settings: "click=M", see FirstChild).
         static readonly Dictionary<string, string> layout = new Dictionary<string, string>
         {
             ["PartySceneController.partyFrameGrid1"] = "canvas:PartyFrameChangeHandler/partyFrameSlot1:PartyFrameSlot/partyFrameGrid1:PartyFrameDragHandler,CanvasGroup",
@@ -50,6 +50,8 @@ namespace UnityEngine
             ["DungeonSceneController.screenArea"] = "screenArea@screen",
             ["ScrollZone.scrollPanel"] = "scrollPanel",
             ["PartyCardSlot.scrollRect"] = "",
+            ["GearSlot.scrollRect"] = "",
+            ["GearSlot.controller"] = "",
             ["PartyCardSlot.gridCover"] = "",
             ["PartyCardSlot.partyCardChangeHandler"] = "",
             ["EvoCardSlot.scrollRect"] = "",
@@ -57,6 +59,17 @@ namespace UnityEngine
             ["UpgradeCardSlot.scrollRect"] = "",
             ["UpgradeCardSlot.cardChangeHandler"] = "",
             ["PartyCardSlot"] = "grid:PartyCardDragHandler,CanvasGroup",
+            ["GearMakeListSceneController.gridButtons"] = "gridButton*9",
+            ["GearSlot"] = "grid:GearDragHandler,CanvasGroup",
+            ["GearMakeListSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["ArenaListSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["ArenaSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["ArenaRewardSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["ArenaRankingSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["ArenaRankingGuildDetailsSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["BagSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["HotelSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["MercenaryCampSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["EvoCardSlot"] = "grid:EvoCardDragHandler,CanvasGroup",
             ["UpgradeCardSlot"] = "grid:UpgradeCardDragHandler,CanvasGroup",
         };
@@ -64,7 +77,12 @@ namespace UnityEngine
         // Makes the first child that the asset gives an object carrying c.
         internal static void FirstChild(Component c, int depth)
         {
-            if (layout.TryGetValue(c.GetType().Name, out var path)) Walk(c.transform, path, depth);
+            if (!layout.TryGetValue(c.GetType().Name, out var path)) return;
+            var settings = path.Split(' ');
+            var t = Walk(c.transform, settings[0], depth);
+            // "click=M": the object's Button calls the component's method M, a listener that the scene file sets.
+            foreach (var kv in settings.Skip(1).Select(x => x.Split('=')).Where(kv => kv[0] == "click"))
+                ((UI.Button)Need(t.go, typeof(UI.Button), depth)).onClick.AddListener(() => c.GetType().GetMethod(kv[1]).Invoke(c, null));
         }
 
         internal static bool Has(Component c, FieldInfo f) => layout.ContainsKey(c.GetType().Name + "." + f.Name);
