@@ -14,6 +14,7 @@ public static class Game
 {
     static string dir;
     static StringWriter log;
+    static LomGameServer.GameServer server;
 
     public static int Port { get; private set; }
 
@@ -40,9 +41,9 @@ public static class Game
         Port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         log = new StringWriter();
-        // (earlier servers keep running: stopping one would drop the chat connection of its game,
-        // whose reconnect could then catch the new one)
-        new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(log) }.Start(Port);
+        server?.Stop();
+        server = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(log) };
+        server.Start(Port);
         Environment.SetEnvironmentVariable("LOM_DATA_PATH", Path.Combine(Path.GetTempPath(), "lom-test-" + Guid.NewGuid().ToString("N")));
         Host.Speed = 4;
         Play.Start("127.0.0.1:" + Port);

@@ -268,6 +268,24 @@ public class MineDungeonTests
     }
 
     [Fact]
+    public void ADungeonMonsterIsFoughtThroughTheDungeonsAttack()
+    {
+        Dungeon();
+        Walk("Monster(Clone)", "擅闯地牢者，死！");
+        Game.Run("click 确定");
+        See("rightPlayerNameText  \"地牢守卫\"");
+        Game.Run("click BattleButton(Clone)");
+        Game.Received("GET /dungeon/attack");
+        See("BattleSceneController/skipButton  [button \"\"]");
+        Game.Run("click skipButton");
+        See("QuestBattleResultSceneController");
+        Game.Run("click confirmButton");
+        string screen = See("townButton  [button \"\"]");
+        Assert.DoesNotContain("BattleSceneController", screen);
+        Assert.DoesNotContain("/task/attack", Game.Requests);
+    }
+
+    [Fact]
     public void ADungeonTreasureIsKept()
     {
         Dungeon();
