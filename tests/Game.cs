@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -41,6 +42,13 @@ public static class Game
         Port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         log = new StringWriter();
+        // a new start is a new run of the game: the last run's chat connection and chat lines,
+        // kept in statics, go with it before its server stops
+        FieldInfo ws = typeof(ChatRoomEngine).GetField("ws", BindingFlags.NonPublic | BindingFlags.Static);
+        WebSocketSharp.WebSocket last = (WebSocketSharp.WebSocket)ws.GetValue(null);
+        ws.SetValue(null, null);
+        last?.Close();
+        ChatRoomEngine.CHAT_MESSAGES.Clear();
         server?.Stop();
         server = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(log) };
         server.Start(Port);

@@ -48,8 +48,8 @@ public class GearTests
 
     static int Count(string screen, string text) => screen.Split(text).Length - 1;
 
-    const string ListGear = "itemRow/GearAlbumSlot(Clone)/grid/LomImage(Clone)  [button";
-    const string EquipedGear = "BaseDialogFrame/GearAlbumSlot(Clone)/grid/LomImage(Clone)  [button";
+    const string ListGear = "itemRow/GearAlbumSlot(Clone)/grid/LomImage(Clone)  ";
+    const string EquipedGear = "BaseDialogFrame/GearAlbumSlot(Clone)/grid/LomImage(Clone)  ";
 
     [Fact]
     public void TheBlacksmithShowsTheStockAndAForgePerGearType()
@@ -134,11 +134,13 @@ public class GearTests
         string screen = EquipScreen();
         Assert.Equal(3, Count(screen, EquipedGear));
         Assert.Equal(5, Count(screen, ListGear));
+        // the list names each gear once its image has loaded
+        Assert.Contains(ListGear + "[button \"精钢长剑\"]", Game.WaitFor("[button \"精钢长剑\"]"));
         // the helmet grid takes no weapon: nothing moves
         Game.Run("drag itemRow/GearAlbumSlot(Clone)/grid#5 BaseDialogFrame/GearAlbumSlot(Clone)#2");
         // the steel sword onto the weapon grid: the dragon sword goes to the list
         Game.Run("drag itemRow/GearAlbumSlot(Clone)/grid#5 BaseDialogFrame/GearAlbumSlot(Clone)#1");
-        screen = Game.Run("screen");
+        screen = Game.WaitFor("[button \"龙鳞剑\"]");
         Assert.Equal(3, Count(screen, EquipedGear));
         Assert.Equal(5, Count(screen, ListGear));
         Game.Run("click BaseDialogFrame/closeButton");

@@ -1,4 +1,6 @@
 using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -35,6 +37,15 @@ public class GuildTests
 
     const string GUILD = "guild/get-user-guild.json", WAR = "war/get-preparing-war.json", TOWN = "guild-building/enter-town.json", STOREROOM = "guild/get-storeroom.json";
     const string NO_GUILD = "{\"status\": 0, \"data\": null}";
+
+    // Keeps a button pressed for some game seconds, as a finger holds it.
+    static void Hold(string button, float seconds)
+    {
+        GameObject held = GameObject.Find(button);
+        ExecuteEvents.Execute(held, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+        Host.Wait(seconds);
+        ExecuteEvents.Execute(held, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+    }
 
     static void Ok() => Game.Run("click AlertSceneController/confirmButton");
 
@@ -249,14 +260,28 @@ public class GuildTests
         Has(screen, "\"公会已经发动了对“暗影议会”的战争\"", "\"2026-12-20 20:00\"", "\"铁血公会，狮心骑士团\"");
         screen = Click("邀请盟友", "guildRow2/邀请");
         Assert.Contains(Row("guildRow1", "晨曦之光"), screen);
-        Click("guildRow1/邀请", "== WarInviteAllyGiftSceneController");
+        Click("guildRow1/邀请", "WarInviteAllyGiftSceneController/canvas/BaseDialogFrame");
+        // each tap of + or - steps once (taps half a second apart); no amount goes below 0
+        foreach (string button in new[] { "wood", "wood", "crystal", "mineral" })
+        {
+            Game.Do("click " + button + "IncreaseButton");
+            Game.Run("wait 0.5");
+        }
+        Game.Do("click crystalDecreaseButton");
+        Game.Run("wait 0.5");
+        Game.Do("click crystalDecreaseButton");
+        Has(Screen, "woodAmountText  \"2\"", "crystalAmountText  \"0\"", "mineralAmountText  \"1\"");
         Click("WarInviteAllyGiftSceneController/confirmButton", Row("guildRow1", "等待回应"));
-        Game.Received("GET /war/invite-ally?id=14&allyGift.diamond=0&allyGift.wood=0&allyGift.mineral=0&allyGift.crystal=0");
+        Game.Received("GET /war/invite-ally?id=14&allyGift.diamond=0&allyGift.wood=2&allyGift.mineral=1&allyGift.crystal=0");
         Assert.DoesNotContain("WarInviteAllyGiftSceneController", Screen);
         // a failed invitation keeps the gift dialog; cancelled, the row keeps its button
         Game.Answer("war/invite-ally.json", "{\"status\": 4}");
-        Click("guildRow0/邀请", "== WarInviteAllyGiftSceneController");
+        Click("guildRow0/邀请", "WarInviteAllyGiftSceneController/canvas/BaseDialogFrame");
+        // held, + repeats ever faster up to the configured limit of 100 diamonds
+        Hold("diamondIncreaseButton", 5);
+        Assert.Contains("diamondAmountText  \"100\"", Screen);
         Click("WarInviteAllyGiftSceneController/confirmButton", "公会资源不足，请调整礼物数量！");
+        Game.Received("GET /war/invite-ally?id=11&allyGift.diamond=100&");
         Ok();
         Click("WarInviteAllyGiftSceneController/cancelButton", "guildRow0/邀请");
         Assert.DoesNotContain(Row("guildRow0", "等待回应"), Screen);
@@ -452,6 +477,10 @@ public class GuildTests
         Game.Run("click common_item_grid#1");
         screen = Click("common_item_grid#10", "rightAmountText  \"17000\"");
         Assert.Contains("leftAmountText  \"1\"", screen);
+        // + and - step by one ticket, never below one
+        Has(Click("increaseButton", "leftAmountText  \"2\""), "rightAmountText  \"34000\"");
+        Game.Do("click decreaseButton");
+        Has(Click("decreaseButton", "leftAmountText  \"1\""), "rightAmountText  \"17000\"");
         screen = Click("交易", "交易成功！");
         Game.Received("GET /marketplace/exchange?from=Ticket&to=Coin&amount=1");
         Has(screen, "frame/normalText(Clone)  \"29800\"", "frame/normalText(Clone)  \"4\"");

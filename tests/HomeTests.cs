@@ -178,7 +178,8 @@ public class HomeTests
     {
         AudioLog.Entries.Clear();
         Game.Login();
-        OpenPlayerInfo();
+        // one of each pair is on
+        Assert.Contains("musicToggleOpen  [toggle \"\" on]", OpenPlayerInfo());
         Assert.Contains("play loading", AudioLog.Entries);
         Assert.Contains("play main_bg", AudioLog.Entries);
         Game.Run("click musicToggleClose");

@@ -297,25 +297,10 @@ public class MessageTests
         Assert.Contains("[toggle \"(2)\" on]", Tab(screen, "itemSystemMail"));
     }
 
-    // The chat's lines are kept in a static list that outlives a restart of the game in this
-    // process: each chat test starts from its server's history and leaves none of its lines behind.
-    static void Chat(Action test)
-    {
-        ChatRoomEngine.CHAT_MESSAGES.Clear();
-        try
-        {
-            Home();
-            test();
-        }
-        finally
-        {
-            ChatRoomEngine.CHAT_MESSAGES.Clear();
-        }
-    }
-
     [Fact]
-    public void ChatShowsTheHistoryAndSendsALine() => Chat(() =>
+    public void ChatShowsTheHistoryAndSendsALine()
     {
+        Home();
         string screen = Game.WaitFor("chatText1  \"Alice: Anyo...\"");
         Assert.Contains("chatText2  \"老王: 收到...\"", screen);
         Game.Do("click openButton");
@@ -336,11 +321,12 @@ public class MessageTests
         screen = Game.WaitUntilGone("== ChatSceneController");
         Assert.Contains("chatText1  \"林风: 大家好\"", screen);
         Assert.Contains("chatText2  \"Alice: Anyo...\"", screen);
-    });
+    }
 
     [Fact]
-    public void AnotherPlayersLineArrivesAndADroppedChatReconnectsOnResume() => Chat(() =>
+    public void AnotherPlayersLineArrivesAndADroppedChatReconnectsOnResume()
     {
+        Home();
         Game.Do("click openButton");
         Game.WaitFor("contentText  \"Anyone up for the dungeon run?\"");
         using (WebSocket other = new WebSocket("ws://127.0.0.1:" + Game.Port + "/chat"))
@@ -372,7 +358,7 @@ public class MessageTests
             screen = Game.WaitFor("contentText  \"我回来了\"");
             Assert.Contains("chat {\"type\":0,\"data\":\"我回来了\"}", Game.Requests);
         }
-    });
+    }
 
     [Fact]
     public void TheGuildTownsRedEnvelopeIsGrabbedAndItsGrabbersRefresh()

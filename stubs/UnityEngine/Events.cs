@@ -78,6 +78,18 @@ namespace UnityEngine.EventSystems
 
     public enum MoveDirection { Left, Up, Right, Down, None }
 
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp }
+    // A scene's event trigger: its entries run on press and release.
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+        [Serializable] public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public List<Entry> triggers = new List<Entry>();
+        public virtual void OnPointerDown(PointerEventData eventData) => Run(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Run(EventTriggerType.PointerUp, eventData);
+        void Run(EventTriggerType id, BaseEventData eventData) { foreach (var e in triggers.ToArray()) if (e.eventID == id) e.callback.Invoke(eventData); }
+    }
+
     public abstract class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }

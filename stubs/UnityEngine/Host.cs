@@ -229,7 +229,8 @@ namespace UnityEngine.StandIn
             ped.pointerPress = clickObj ?? downObj;
             var tg = clickObj?.comps.OfType<Toggle>().FirstOrDefault(t => !t.destroyed && Counts(t));
             var done = (tg != null ? "toggled " : "clicked ") + PathOf(clickObj ?? downObj ?? upObj);
-            if (downObj != null) ExecuteEvents.Execute<IPointerDownHandler>(downObj, ped, (h, d) => h.OnPointerDown((PointerEventData)d));
+            // a finger's tap lasts a few frames between press and release
+            if (downObj != null) { ExecuteEvents.Execute<IPointerDownHandler>(downObj, ped, (h, d) => h.OnPointerDown((PointerEventData)d)); Wait(0.1f); }
             if (upObj != null) ExecuteEvents.Execute<IPointerUpHandler>(upObj, ped, (h, d) => h.OnPointerUp((PointerEventData)d));
             if (clickObj != null) ExecuteEvents.Execute<IPointerClickHandler>(clickObj, ped, (h, d) => h.OnPointerClick((PointerEventData)d));
             if (tg != null) done += tg.isOn ? " on" : " off";

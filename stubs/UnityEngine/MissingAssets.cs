@@ -17,7 +17,8 @@ namespace UnityEngine
         // component from the object or an ancestor, or leaves the field empty; "name@x,y" sits at that
         // local position (other objects made here at their parent's origin); "name@screen" is an area
         // that covers the whole screen (a collider that every point hits, as the map scenes' touch
-        // area). "Type": the first child of the object carrying that component (settings: "click=M", see FirstChild).
+        // area). "Type": children of the object carrying that component, ';' between them (settings: "click=M",
+        // "hold=M", see FirstChild).
         static readonly Dictionary<string, string> layout = new Dictionary<string, string>
         {
             ["PartySceneController.partyFrameGrid1"] = "canvas:PartyFrameChangeHandler/partyFrameSlot1:PartyFrameSlot/partyFrameGrid1:PartyFrameDragHandler,CanvasGroup",
@@ -43,6 +44,10 @@ namespace UnityEngine
             ["ArenaSceneController.battleFrames"] = "battleFrame*3",
             ["ArenaSceneController.nameTexts"] = "nameText*3",
             ["ArenaSceneController.fightButtons"] = "fightButton*3",
+            ["PlayerInfoSceneController.musicToggleOpen"] = "musicToggleOpen isOn=true group=musicToggles",
+            ["PlayerInfoSceneController.musicToggleClose"] = "musicToggleClose group=musicToggles",
+            ["PlayerInfoSceneController.soundToggleOpen"] = "soundToggleOpen isOn=true group=soundToggles",
+            ["PlayerInfoSceneController.soundToggleClose"] = "soundToggleClose group=soundToggles",
             ["CardInfoSceneController.lockButton"] = "lockButton interactable=false",
             ["CardInfoSceneController.unlockButton"] = "unlockButton interactable=false",
             ["CardInfoSceneController.depositButton"] = "depositButton interactable=false",
@@ -70,19 +75,39 @@ namespace UnityEngine
             ["BagSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["HotelSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["MercenaryCampSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["MarketplaceSceneController"] = "decreaseButton:Button hold=decreaseDown;increaseButton:Button hold=increaseDown",
+            ["WarInviteAllyGiftSceneController"] = "woodDecreaseButton:Button hold=woodDecreaseDown;woodIncreaseButton:Button hold=woodIncreaseDown;"
+                + "mineralDecreaseButton:Button hold=mineralDecreaseDown;mineralIncreaseButton:Button hold=mineralIncreaseDown;"
+                + "crystalDecreaseButton:Button hold=crystalDecreaseDown;crystalIncreaseButton:Button hold=crystalIncreaseDown;"
+                + "diamondDecreaseButton:Button hold=diamondDecreaseDown;diamondIncreaseButton:Button hold=diamondIncreaseDown",
             ["EvoCardSlot"] = "grid:EvoCardDragHandler,CanvasGroup",
             ["UpgradeCardSlot"] = "grid:UpgradeCardDragHandler,CanvasGroup",
         };
 
-        // Makes the first child that the asset gives an object carrying c.
+        // Makes the children that the asset gives an object carrying c.
         internal static void FirstChild(Component c, int depth)
         {
-            if (!layout.TryGetValue(c.GetType().Name, out var path)) return;
-            var settings = path.Split(' ');
-            var t = Walk(c.transform, settings[0], depth);
-            // "click=M": the object's Button calls the component's method M, a listener that the scene file sets.
-            foreach (var kv in settings.Skip(1).Select(x => x.Split('=')).Where(kv => kv[0] == "click"))
-                ((UI.Button)Need(t.go, typeof(UI.Button), depth)).onClick.AddListener(() => c.GetType().GetMethod(kv[1]).Invoke(c, null));
+            if (!layout.TryGetValue(c.GetType().Name, out var paths)) return;
+            foreach (var path in paths.Split(';'))
+            {
+                var settings = path.Split(' ');
+                var t = Walk(c.transform, settings[0], depth);
+                foreach (var kv in settings.Skip(1).Select(x => x.Split('=')))
+                {
+                    var m = c.GetType().GetMethod(kv[1]);
+                    // "click=M": the object's Button calls the component's method M, a listener that the scene file sets.
+                    if (kv[0] == "click")
+                        ((UI.Button)Need(t.go, typeof(UI.Button), depth)).onClick.AddListener(() => m.Invoke(c, null));
+                    // "hold=M": the object's EventTrigger calls M(true) when it is pressed and M(false) when released.
+                    if (kv[0] == "hold")
+                        foreach (var down in new[] { true, false })
+                        {
+                            var entry = new EventSystems.EventTrigger.Entry { eventID = down ? EventSystems.EventTriggerType.PointerDown : EventSystems.EventTriggerType.PointerUp };
+                            entry.callback.AddListener(d => m.Invoke(c, new object[] { down }));
+                            ((EventSystems.EventTrigger)Need(t.go, typeof(EventSystems.EventTrigger), depth)).triggers.Add(entry);
+                        }
+                }
+            }
         }
 
         internal static bool Has(Component c, FieldInfo f) => layout.ContainsKey(c.GetType().Name + "." + f.Name);
@@ -99,26 +124,27 @@ namespace UnityEngine
                 return null;
             }
             int star = path.LastIndexOf('*');
-            if (star < 0) return Set(Value(Walk(c.transform, path, depth), f.FieldType, depth), settings, 0);
+            if (star < 0) return Set(Value(Walk(c.transform, path, depth), f.FieldType, depth), settings, 0, depth);
             int slash = path.LastIndexOf('/', star);
             var parent = slash < 0 ? c.transform : Walk(c.transform, path.Substring(0, slash), depth);
             string name = path.Substring(slash + 1, star - slash - 1);
             int n = int.Parse(path.Substring(star + 1));
             var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-            var items = Enumerable.Range(1, n).Select(i => Set(Value(Walk(parent, name + i, depth), et, depth), settings, i - 1)).ToArray();
+            var items = Enumerable.Range(1, n).Select(i => Set(Value(Walk(parent, name + i, depth), et, depth), settings, i - 1, depth)).ToArray();
             if (f.FieldType.IsArray) { var a = Array.CreateInstance(et, n); Array.Copy(items, a, n); return a; }
             var list = (IList)Activator.CreateInstance(f.FieldType);
             foreach (var x in items) list.Add(x);
             return list;
         }
 
-        // "tag=T" tags the object; "member=false" sets a bool field or property of the component, "member=N"
-        // an int one, N, N+1… along a list.
-        static object Set(object v, string[] settings, int index)
+        // "tag=T" tags the object; "group=G" puts a toggle in the ToggleGroup of its sibling G; "member=false"
+        // sets a bool field or property of the component, "member=N" an int one, N, N+1… along a list.
+        static object Set(object v, string[] settings, int index, int depth)
         {
             foreach (var kv in settings.Skip(1).Select(x => x.Split('=')))
             {
                 if (kv[0] == "tag") { ((Component)v).gameObject.tag = kv[1]; continue; }
+                if (kv[0] == "group") { ((UI.Toggle)v).group = (UI.ToggleGroup)Need(Walk(((Component)v).transform.parentT, kv[1], depth).go, typeof(UI.ToggleGroup), depth); continue; }
                 object value = bool.TryParse(kv[1], out bool b) ? b : (object)(int.Parse(kv[1]) + index);
                 var f = v.GetType().GetField(kv[0]);
                 if (f != null) f.SetValue(v, value); else v.GetType().GetProperty(kv[0]).SetValue(v, value);
