@@ -42,13 +42,14 @@ public static class Game
         Port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         log = new StringWriter();
-        // a new start is a new run of the game: the last run's chat connection and chat lines,
-        // kept in statics, go with it before its server stops
+        // a new start is a new run of the game: what the last run kept in statics goes with it
+        // before its server stops (its chat connection and lines, the image downloads it left unfinished)
         FieldInfo ws = typeof(ChatRoomEngine).GetField("ws", BindingFlags.NonPublic | BindingFlags.Static);
         WebSocketSharp.WebSocket last = (WebSocketSharp.WebSocket)ws.GetValue(null);
         ws.SetValue(null, null);
         last?.Close();
         ChatRoomEngine.CHAT_MESSAGES.Clear();
+        ((System.Collections.IDictionary)typeof(LomWebHandler).GetField("DOWNLOAD_LISTENERS", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         server?.Stop();
         server = new LomGameServer.GameServer(dir) { log = TextWriter.Synchronized(log) };
         server.Start(Port);

@@ -327,7 +327,7 @@ public class QuestTests
         props.coin = 150;
         props.diamond = 0;
         Game.Run("click evoButton");
-        Game.WaitFor("== CardEvolutionSceneController");
+        Game.WaitFor("CardEvoFrameSlot(Clone)");
         Game.Run("drag 621 mainCardSlot1");
         Game.Run("drag 576 mainCardSlot2");
         Game.Run("click frameButton");
