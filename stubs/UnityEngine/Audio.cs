@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -35,12 +34,6 @@ namespace UnityEngine
         {
             isPlaying = false;
             StandIn.AudioLog.Add("stop", clip);
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
-            StandIn.AudioLog.Add("pause", clip);
         }
 
         public void PlayOneShot(AudioClip oneShot) => StandIn.AudioLog.Add("play one shot", oneShot);

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal static List<Component> components = new List<Component>();
         internal static List<Coroutine> routines = new List<Coroutine>();
-        internal static List<Invocation> invokes = new List<Invocation>();
         static List<Object> toDestroy = new List<Object>();
         static List<(Object obj, float due)> timedDestroys = new List<(Object, float)>();
         internal static List<SceneData> scenes = new List<SceneData>();
@@ -25,13 +24,12 @@ namespace UnityEngine
         static bool inEndOfFrame;
         static Dictionary<string, int> buildIndexes = new Dictionary<string, int>();
 
-        internal class Invocation { public MonoBehaviour owner; public string method; public float due, repeat; }
         internal class SceneOp { public string name; public LoadSceneMode mode; public SceneData unload; public AsyncOperation op; }
 
         internal static void Reset()
         {
             foreach (var c in components) { c.destroyed = true; if ((object)c.go != null) c.go.destroyed = true; }
-            components.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear(); timedDestroys.Clear();
+            components.Clear(); routines.Clear(); toDestroy.Clear(); timedDestroys.Clear();
             scenes.Clear(); sceneOps.Clear(); dirtyGraphics.Clear(); buildIndexes.Clear();
             ddolScene = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
             active = null; building = 0; spots = 0;
@@ -78,7 +76,7 @@ namespace UnityEngine
                 // A placeholder stands for an asset that may hold a plain Transform: adding a RectTransform gives its own.
                 return type == typeof(RectTransform) && (!(go.transform is RectTransform) || go.isPlaceholder) ? ReplaceTransform(go) : null;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("AddComponent: cannot add " + type.Name); return null; }
-            if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) || type == typeof(Canvas) || type == typeof(CanvasRenderer)) ReplaceTransform(go);
+            if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) || type == typeof(Canvas)) ReplaceTransform(go);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
             go.comps.Add(c);
@@ -173,7 +171,6 @@ namespace UnityEngine
             if (c.awoken) Send(c, "OnDestroy");
             c.destroyed = true;
             foreach (var co in routines) if (co.owner == (object)c) co.done = true;
-            invokes.RemoveAll(i => i.owner == (object)c);
         }
 
         // ---------- coroutines ----------
@@ -186,10 +183,6 @@ namespace UnityEngine
             routines.Add(co);
             Step(co);
             return co;
-        }
-        internal static void StopCoroutines(MonoBehaviour mb, Func<Coroutine, bool> which)
-        {
-            foreach (var co in routines) if (co.owner == (object)mb && which(co)) co.done = true;
         }
         static void Step(Coroutine co)
         {
@@ -230,19 +223,6 @@ namespace UnityEngine
             }
             inEndOfFrame = false;
         }
-        static void RunInvokes()
-        {
-            foreach (var inv in invokes.ToArray())
-            {
-                if (Object.Dead(inv.owner)) { invokes.Remove(inv); continue; }
-                if (Time.time < inv.due || !inv.owner.go.activeInHierarchy) continue;
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
-                var m = FindMethod(inv.owner.GetType(), inv.method, 0);
-                if (m == null) { Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
-                try { m.Invoke(inv.owner, BindingFlags.DoNotWrapExceptions, null, null, null); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
-        }
 
         // ---------- the frame ----------
         static void ForEachBehaviour(Component[] snap, string msg, Func<Component, bool> when)
@@ -258,7 +238,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour b && !c.started && c.awoken && b.isActiveAndEnabled) { c.started = true; Send(c, "Start"); }
             for (int i = 0; i < Time.fixedSteps; i++) ForEachBehaviour(snap, "FixedUpdate", c => c.started);
             ForEachBehaviour(snap, "Update", c => c.started);
-            RunInvokes();
             RunCoroutines(false);
             ForEachBehaviour(snap, "LateUpdate", c => c.started);
             foreach (var g in dirtyGraphics.ToArray())
@@ -305,7 +284,6 @@ namespace UnityEngine
             }
             finally { building--; }
             Activate(root);
-            SceneManager.RaiseLoaded(new Scene(sd), mode);
         }
         internal static void UnloadNow(SceneData sd)
         {
@@ -314,7 +292,6 @@ namespace UnityEngine
             sd.loaded = false;
             scenes.Remove(sd);
             if (active == sd) active = scenes.LastOrDefault();
-            SceneManager.RaiseUnloaded(new Scene(sd));
         }
 
         // ---------- types by name ----------
@@ -443,17 +420,12 @@ namespace UnityEngine
         internal static int fixedSteps;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         internal static double timeD, unscaledD;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
-        public static float timeSinceLevelLoad => time;
-        public static float fixedTime => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         // Real time since start, sped up by Host.Speed like the game time.
         public static float realtimeSinceStartup => (float)(realBase + (clock.Elapsed.TotalSeconds - realBaseAt) * StandIn.Host.Speed);
 
@@ -484,7 +456,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner; internal IEnumerator root; internal string method;
@@ -530,7 +501,6 @@ namespace UnityEngine
         Action<AsyncOperation> onDone;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {

@@ -21,14 +21,11 @@ namespace UnityEngine.StandIn
         public static bool Quitted => Application.quitRequested;
         // Set by a test to run the game as on that device (Application.platform); null is this desktop player.
         public static RuntimePlatform? Platform { get; set; }
-        // Errors and exceptions logged since Start.
-        public static IReadOnlyList<string> Errors { get { lock (Debug.errors) return Debug.errors.ToArray(); } }
 
         // Resets the whole engine (so tests can start again in one process) and loads the first scene.
         public static void Start(string firstSceneName)
         {
             Engine.Reset();
-            lock (Debug.errors) Debug.errors.Clear();
             Engine.LoadNow(firstSceneName, LoadSceneMode.Single);
         }
         public static void Frame() => Engine.Frame();

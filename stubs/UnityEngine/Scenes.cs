@@ -19,20 +19,13 @@ namespace UnityEngine.SceneManagement
     }
 
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene : IEquatable<Scene>
     {
         internal readonly SceneData d;
         internal Scene(SceneData d) { this.d = d; }
-        public string name => d?.name;
-        public string path => d == null ? null : "Assets/Scenes/" + d.name + ".unity";
-        public int buildIndex => d?.buildIndex ?? -1;
         public int handle => d?.handle ?? 0;
         public bool isLoaded => d != null && d.loaded;
-        public bool isDirty => false;
-        public int rootCount => d?.roots.Count ?? 0;
-        public bool IsValid() => d != null;
         public GameObject[] GetRootGameObjects() => d == null ? new GameObject[0] : d.roots.ToArray();
         public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
         public bool Equals(Scene other) => d == other.d;
@@ -44,37 +37,12 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
-        internal static void RaiseLoaded(Scene s, LoadSceneMode m) { try { sceneLoaded?.Invoke(s, m); } catch (Exception e) { Debug.LogException(e); } }
-        internal static void RaiseUnloaded(Scene s) { try { sceneUnloaded?.Invoke(s); } catch (Exception e) { Debug.LogException(e); } }
-
-        public static int sceneCount => Engine.scenes.Count;
-        public static int sceneCountInBuildSettings => Engine.scenes.Count;
-        public static Scene GetActiveScene() => new Scene(Engine.active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            Engine.active = scene.d;
-            try { activeSceneChanged?.Invoke(old, scene); } catch (Exception e) { Debug.LogException(e); }
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(Engine.scenes[index]);
         public static Scene GetSceneByName(string name) => new Scene(Engine.scenes.FirstOrDefault(s => s.name == name));
         public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(Engine.scenes.FirstOrDefault(s => s.buildIndex == buildIndex));
 
         // Loads happen at the end of the current frame, as in Unity.
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.sceneOps.Add(new Engine.SceneOp { name = sceneName, mode = mode });
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var op = new AsyncOperation();
-            Engine.sceneOps.Add(new Engine.SceneOp { name = sceneName, mode = mode, op = op });
-            return op;
-        }
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         public static AsyncOperation UnloadSceneAsync(Scene scene)
@@ -83,14 +51,6 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             Engine.sceneOps.Add(new Engine.SceneOp { unload = scene.d, op = op });
             return op;
-        }
-        public static bool UnloadScene(string sceneName) { var s = GetSceneByName(sceneName); if (!s.isLoaded) return false; Engine.UnloadNow(s.d); return true; }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parentT != null || !scene.isLoaded) return;
-            go.sceneData?.roots.Remove(go);
-            go.sceneData = scene.d;
-            scene.d.roots.Add(go);
         }
     }
 }
@@ -106,8 +66,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
@@ -143,16 +101,6 @@ namespace UnityEngine
             if (File.Exists(full)) return full;
             return Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full));
         }
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var dir = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (!Directory.Exists(dir) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return new Object[0];
-            return Directory.GetFiles(dir).Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
-        }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     // Builds the blank objects that stand for missing assets (see DESIGN.md).

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parentT == null ? localPos : parentT.TransformPoint(localPos);
@@ -29,11 +28,7 @@ namespace UnityEngine
             get => parentT == null ? localRot : parentT.rotation * localRot;
             set => localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
-        public Vector3 right { get => rotation * Vector3.right; }
-        public Vector3 up { get => rotation * Vector3.up; }
-        public Vector3 forward { get => rotation * Vector3.forward; }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -48,8 +43,6 @@ namespace UnityEngine
         }
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
@@ -64,17 +57,12 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -97,8 +85,6 @@ namespace UnityEngine
             if (!was && now) Engine.Activate(g); else if (was && !now) Engine.Deactivate(g);
         }
 
-        List<Transform> Siblings => parentT != null ? parentT.children : go.sceneData?.roots.Select(r => r.transform).ToList() ?? new List<Transform>();
-        public int GetSiblingIndex() => Siblings.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentT != null) { children_Move(parentT.children, this, index); return; }
@@ -135,19 +121,14 @@ namespace UnityEngine
             foreach (var part in n.Split('/')) { t = t.children.FirstOrDefault(c => c.go.name == part && !c.destroyed); if (t == null) return null; }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
-        public bool hasChanged { get; set; }
     }
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
-        public enum Axis { Horizontal, Vertical }
         internal Vector2 size = new Vector2(100, 100);
         internal Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition { get => new Vector2(localPos.x, localPos.y); set => localPos = new Vector3(value.x, value.y, localPos.z); }
-        public Vector3 anchoredPosition3D { get => localPos; set => localPos = value; }
         public Vector2 sizeDelta { get => size; set => size = value; }
         public Vector2 anchorMin { get => aMin; set => aMin = value; }
         public Vector2 anchorMax { get => aMax; set => aMax = value; }
@@ -172,30 +153,5 @@ namespace UnityEngine
             get => anchoredPosition + Vector2.Scale(size, Vector2.one - piv);
             set { var d = value - offsetMax; size += d; anchoredPosition += Vector2.Scale(d, piv); }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float s)
-        {
-            var ps = ParentSize;
-            if (axis == Axis.Horizontal) size.x = s - ps.x * (aMax.x - aMin.x); else size.y = s - ps.y * (aMax.y - aMin.y);
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float s)
-        {
-            bool h = edge == Edge.Left || edge == Edge.Right;
-            float a = edge == Edge.Right || edge == Edge.Top ? 1 : 0;
-            if (h) { aMin.x = aMax.x = a; size.x = s; localPos.x = a == 0 ? inset + s * piv.x : -inset - s * (1 - piv.x); }
-            else { aMin.y = aMax.y = a; size.y = s; localPos.y = a == 0 ? inset + s * piv.y : -inset - s * (1 - piv.y); }
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
-        }
-        public void ForceUpdateRectTransforms() { }
     }
 }
