@@ -18,7 +18,7 @@ namespace UnityEngine
         // local position (other objects made here at their parent's origin); "name@screen" is an area
         // that covers the whole screen (a collider that every point hits, as the map scenes' touch
         // area). "Type": children of the object carrying that component, ';' between them (settings: "click=M",
-        // "hold=M", see FirstChild).
+        // "hold=M", see Children).
         static readonly Dictionary<string, string> layout = new Dictionary<string, string>
         {
             ["PartySceneController.partyFrameGrid1"] = "canvas:PartyFrameChangeHandler/partyFrameSlot1:PartyFrameSlot/partyFrameGrid1:PartyFrameDragHandler,CanvasGroup",
@@ -85,7 +85,7 @@ namespace UnityEngine
         };
 
         // Makes the children that the asset gives an object carrying c.
-        internal static void FirstChild(Component c, int depth)
+        internal static void Children(Component c, int depth)
         {
             if (!layout.TryGetValue(c.GetType().Name, out var paths)) return;
             foreach (var path in paths.Split(';'))
@@ -100,12 +100,15 @@ namespace UnityEngine
                         ((UI.Button)Need(t.go, typeof(UI.Button), depth)).onClick.AddListener(() => m.Invoke(c, null));
                     // "hold=M": the object's EventTrigger calls M(true) when it is pressed and M(false) when released.
                     if (kv[0] == "hold")
+                    {
+                        var trigger = (EventSystems.EventTrigger)Need(t.go, typeof(EventSystems.EventTrigger), depth);
                         foreach (var down in new[] { true, false })
                         {
                             var entry = new EventSystems.EventTrigger.Entry { eventID = down ? EventSystems.EventTriggerType.PointerDown : EventSystems.EventTriggerType.PointerUp };
                             entry.callback.AddListener(d => m.Invoke(c, new object[] { down }));
-                            ((EventSystems.EventTrigger)Need(t.go, typeof(EventSystems.EventTrigger), depth)).triggers.Add(entry);
+                            trigger.triggers.Add(entry);
                         }
+                    }
                 }
             }
         }

@@ -142,7 +142,7 @@ namespace UnityEngine
             var c = Engine.AddComponent(go, t, false);
             if (c == null) return null;
             c.OnPlaceholder();
-            MissingAssets.FirstChild(c, depth);
+            MissingAssets.Children(c, depth);
             Fill(c, depth);
             return c;
         }
