@@ -48,6 +48,7 @@ public class ConfirmSceneController : BaseSceneController
             SceneBack();
             callback(false);
         });
+        frame.closeButton.onClick.AddListener(delegate { SceneBack(); callback(false); });
     }
 
     // Variables

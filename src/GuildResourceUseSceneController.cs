@@ -60,6 +60,7 @@ public class GuildResourceUseSceneController : BaseSceneController
             callback(false);
         }
         );
+        dialogFrame.closeButton.onClick.AddListener(delegate () { SceneBack(); callback(false); });
 
         Text tips = UiUtils.createNormalText(dialogFrame.gameObject, 325, 250, 420, 150, msg);
         tips.fontSize = 28;

@@ -192,6 +192,13 @@ public class CardTests
         Assert.DoesNotContain("supportCardSlot1/grid/CardAvatar", screen);
         Assert.DoesNotContain("costText", screen);
         Assert.Contains("partyInfoHpText  \"6353\"", screen);
+        // the emptied support slot takes a card again for a second upgrade
+        Game.Run("drag 1273 supportCardSlot1");
+        Game.Run("click frameUpgradeButton");
+        Game.WaitFor("发现你试图消耗掉高品质的卡牌！");
+        Game.Run("click 确定");
+        Game.WaitFor("coinText  \"11325\"");
+        Game.Received("POST /card/upgrade -> 200 jsonMsg=[1007,1010]");
     }
 
     [Fact]

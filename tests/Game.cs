@@ -161,7 +161,8 @@ public static class Game
     }
 
     /// <summary>
-    /// Runs frames until the server has received the request, or exactly that many times if given.
+    /// Runs frames until the server has received the request, or exactly that many times if given,
+    /// and then a few more, in which the game takes the answer.
     /// </summary>
     public static void Received(string request, int times = 0)
     {
@@ -169,6 +170,7 @@ public static class Game
         {
             Host.Wait(0.1f);
         }
+        Host.Wait(0.2f);
         if (times == 0)
         {
             Assert.Contains(request, Requests);

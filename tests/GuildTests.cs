@@ -559,7 +559,7 @@ public class GuildTests
         Click("参战", "参战成功！");
         Game.Received("GET /war/join?id=7");
         Ok();
-        string screen = Game.WaitFor("== WarSceneController");
+        string screen = Game.WaitFor("attackerText  \"苍穹之翼，铁血公会\"");
         Game.Received("GET /war/get?id=7");
         Has(screen, "attackerText  \"苍穹之翼，铁血公会\"", "defenderText  \"暗影议会，星辰联盟\"");
         Game.WaitFor("[button \"林风\"]");

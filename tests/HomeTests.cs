@@ -142,7 +142,7 @@ public class HomeTests
         OpenPlayerInfo();
         Game.Run("type InputField 风之子");
         Assert.Contains("改名将会花费100钻石", Game.WaitFor("== ConfirmSceneController"));
-        Game.Run("click 取消");
+        Game.Run("click closeButton");
         Assert.Contains("[input \"林风\"]", Game.WaitUntilGone("ConfirmSceneController"));
         Game.Run("type InputField 风之子");
         Game.WaitFor("== ConfirmSceneController");

@@ -66,7 +66,7 @@ public class MessageTests
 
         // scrolling to the end of the list fetches the next page after the rows shown
         Host.Wait(2);
-        Game.Do("drag row3 coinText");
+        Game.Do("drag row3 row0");
         screen = Game.WaitFor("服务器合并公告");
         Assert.Contains("实名认证提醒", screen);
         Assert.Contains("冬季版本维护补偿", screen);
@@ -80,6 +80,8 @@ public class MessageTests
         Assert.Contains("[toggle \"(1)\" on]", Tab(screen, "itemRewardMail"));
         Assert.Contains("delAllButton  [button \"\" disabled]", screen);
         Assert.Contains("delButton  [button \"\" disabled]", screen);
+        Game.Do("click backButton");
+        Assert.DoesNotContain("MailSceneController", Game.WaitFor("== MainSceneController"));
     }
 
     [Fact]

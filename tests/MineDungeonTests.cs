@@ -54,6 +54,8 @@ public class MineDungeonTests
         Assert.Contains("\"所属公会：烈焰军团\"", screen);
         Game.Run("click 确定");
         Assert.DoesNotContain("MineDetailsSceneController", See("== QuestSceneController"));
+        // the tap on 确定 ends the label's touch: the next tap on the map is taken
+        Walk("MineWood(Clone)", "伐木场，存量760");
     }
 
     [Fact]

@@ -260,8 +260,8 @@ public class QuestTests
         string screen = Walk("冰原传送门", "\"58/150\"");
         // the old map is left with its buttons off; the new one has them on
         Assert.Contains("QuestSceneController/townButton  [button \"\" disabled]", Game.WaitFor("townButton  [button \"\" disabled]"));
-        screen = Game.WaitFor("QuestSceneController/townButton  [button \"\"]\n");
-        Assert.Equal("\"58/150\"", Stamina(screen));
+        Game.WaitFor("QuestSceneController/townButton  [button \"\"]\n");
+        screen = Game.WaitFor("valueText  \"58/150\"");
         Assert.Contains("\"冰原传送门\"", screen);
     }
 

@@ -375,7 +375,6 @@ namespace UnityEngine
             {
                 if (comp.destroyed) continue;
                 var nc = Engine.AddComponent(c, comp.GetType(), false);
-                nc.implicitAdded = comp.implicitAdded;
                 map[comp] = nc;
             }
             foreach (var ch in g.transform.children.ToArray()) Copy(ch.go, map).transform.SetParent(c.transform, false);

@@ -74,20 +74,6 @@ namespace UnityEngine.StandIn
             foreach (var ch in g.transform.children.ToArray()) Walk(ch.go, path + "/" + ch.go.name, lines, used);
         }
         static bool On(Component c) => !c.destroyed && (!(c is Behaviour b) || b.enabled);
-        // A component the engine added blank to a placeholder counts once the game has hooked it up.
-        static bool Counts(Component c)
-        {
-            if (!c.implicitAdded) return true;
-            switch (c)
-            {
-                case Button b: return b.onClick.Count > 0;
-                case Toggle t: return t.onValueChanged.Count > 0 || t.group != null;
-                case InputField f: return f.onEndEdit.Count + f.onValueChanged.Count > 0;
-                case Dropdown d: return d.options.Count > 0 || d.onValueChanged.Count > 0;
-                case ScrollRect s: return s.onValueChanged.Count > 0;
-                default: return true;
-            }
-        }
         static Text LabelText(GameObject g) => g.Tree(false).SelectMany(x => x.comps).OfType<Text>().FirstOrDefault(t => On(t) && t.text != "");
         static string Label(GameObject g) => LabelText(g)?.text ?? "";
         static string Q(string s) => "\"" + s.Replace("\r", "").Replace("\n", "\\n") + "\"";
@@ -96,7 +82,7 @@ namespace UnityEngine.StandIn
             var parts = new List<string>();
             foreach (var c in g.comps.ToArray())
             {
-                if (c.destroyed || !(c is Selectable) && !On(c) || !Counts(c)) continue;
+                if (c.destroyed || !(c is Selectable) && !On(c)) continue;
                 string off = c is Selectable sl && !(sl.enabled && sl.IsInteractable()) ? " disabled" : "";
                 switch (c)
                 {
@@ -187,13 +173,13 @@ namespace UnityEngine.StandIn
         }
         static IEnumerable<string> ClickLabels(GameObject g)
         {
-            if (g.comps.Any(c => (c is Button || c is Toggle) && On(c) && Counts(c))) yield return Label(g).Trim();
+            if (g.comps.Any(c => (c is Button || c is Toggle) && On(c))) yield return Label(g).Trim();
             foreach (var t in g.comps.OfType<Text>()) if (On(t) && t.text != "") yield return t.text.Trim();
         }
         static GameObject HandlerOf<T>(GameObject g) where T : IEventSystemHandler
         {
             for (var t = g.transform; t != null; t = t.parentT)
-                if (t.go.comps.Any(c => c is T && On(c) && Counts(c))) return t.go;
+                if (t.go.comps.Any(c => c is T && On(c))) return t.go;
             return null;
         }
         static PointerEventData Pointer(GameObject at, Vector2 pos) => new PointerEventData(EventSystem.currentSystem)
@@ -219,17 +205,22 @@ namespace UnityEngine.StandIn
             }
             if (clickObj != null)
             {
-                var sel = clickObj.comps.OfType<Selectable>().FirstOrDefault(s => (s is Button || s is Toggle) && !s.destroyed && Counts(s));
+                var sel = clickObj.comps.OfType<Selectable>().FirstOrDefault(s => (s is Button || s is Toggle) && !s.destroyed);
                 if (sel != null && (!sel.isActiveAndEnabled || !sel.IsInteractable())) return (sel is Button ? "button " : "toggle ") + PathOf(clickObj) + " is not interactable";
             }
             var ped = Pointer(g, g.transform.position);
             ped.pointerPress = clickObj ?? downObj;
-            var tg = clickObj?.comps.OfType<Toggle>().FirstOrDefault(t => !t.destroyed && Counts(t));
+            var tg = clickObj?.comps.OfType<Toggle>().FirstOrDefault(t => !t.destroyed);
             var done = (tg != null ? "toggled " : "clicked ") + PathOf(clickObj ?? downObj ?? upObj);
-            // a finger's tap lasts a few frames between press and release
-            if (downObj != null) { ExecuteEvents.Execute<IPointerDownHandler>(downObj, ped, (h, d) => h.OnPointerDown((PointerEventData)d)); Wait(0.1f); }
+            // a finger's tap: Input sees the touch begin in the frame of the pointer down and end in the frame of the
+            // release and click (the event system's handlers run first); it lasts a few frames where there is a down handler
+            Input.Hold(ped.position);
+            if (downObj != null) ExecuteEvents.Execute<IPointerDownHandler>(downObj, ped, (h, d) => h.OnPointerDown((PointerEventData)d));
+            Frame();
+            if (downObj != null) Wait(0.1f);
             if (upObj != null) ExecuteEvents.Execute<IPointerUpHandler>(upObj, ped, (h, d) => h.OnPointerUp((PointerEventData)d));
             if (clickObj != null) ExecuteEvents.Execute<IPointerClickHandler>(clickObj, ped, (h, d) => h.OnPointerClick((PointerEventData)d));
+            Input.Release();
             if (tg != null) done += tg.isOn ? " on" : " off";
             Settle();
             return done;
@@ -237,9 +228,9 @@ namespace UnityEngine.StandIn
 
         static string Type(string field, string text)
         {
-            var g = Find(field, x => x.comps.Any(c => c is InputField && !c.destroyed && Counts(c)), x => x.comps.OfType<InputField>().Where(Counts).Select(f => (f.placeholder as Text)?.text), "input field", out var err);
+            var g = Find(field, x => x.comps.Any(c => c is InputField && !c.destroyed), x => x.comps.OfType<InputField>().Select(f => (f.placeholder as Text)?.text), "input field", out var err);
             if (g == null) return err;
-            var f = g.comps.OfType<InputField>().First(c => !c.destroyed && Counts(c));
+            var f = g.comps.OfType<InputField>().First(c => !c.destroyed);
             if (!f.enabled || !f.IsInteractable() || f.readOnly) return "input field " + PathOf(g) + " is not interactable";
             f.ActivateInputField();
             try { f.text = text; f.onEndEdit.Invoke(f.text); }
@@ -252,9 +243,9 @@ namespace UnityEngine.StandIn
 
         static string Choose(string dropdown, string option)
         {
-            var g = Find(dropdown, x => x.comps.Any(c => c is Dropdown && !c.destroyed && Counts(c)), x => x.comps.OfType<Dropdown>().Where(Counts).Select(d => d.captionText?.text), "dropdown", out var err);
+            var g = Find(dropdown, x => x.comps.Any(c => c is Dropdown && !c.destroyed), x => x.comps.OfType<Dropdown>().Select(d => d.captionText?.text), "dropdown", out var err);
             if (g == null) return err;
-            var d = g.comps.OfType<Dropdown>().First(c => !c.destroyed && Counts(c));
+            var d = g.comps.OfType<Dropdown>().First(c => !c.destroyed);
             if (!d.enabled || !d.IsInteractable()) return "dropdown " + PathOf(g) + " is not interactable";
             int i = d.options.FindIndex(o => o.text == option);
             if (i < 0) i = d.options.FindIndex(o => o.text != null && o.text.IndexOf(option, StringComparison.OrdinalIgnoreCase) >= 0);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: what the game's missing scene and prefab files hold that the code relies
-// on without making it itself (objects that carry drag and drop handlers, slot arrays, where they sit).
+// on without making it itself (objects that carry drag and drop handlers, slot arrays, where they sit, the
+// components that prefabs carry).
 // The engine applies it while it builds placeholders (Placeholders.AddFilled).
 using System;
 using System.Collections;
@@ -17,14 +18,14 @@ namespace UnityEngine
         // component from the object or an ancestor, or leaves the field empty; "name@x,y" sits at that
         // local position (other objects made here at their parent's origin); "name@screen" is an area
         // that covers the whole screen (a collider that every point hits, as the map scenes' touch
-        // area). "Type": children of the object carrying that component, ';' between them (settings: "click=M",
-        // "hold=M", see Children).
+        // area); a part "." is the object itself. "Type": children of the object carrying that component (or the
+        // object itself, "."), ';' between them (settings: "click=M", "hold=M", see Children).
         static readonly Dictionary<string, string> layout = new Dictionary<string, string>
         {
             ["PartySceneController.partyFrameGrid1"] = "canvas:PartyFrameChangeHandler/partyFrameSlot1:PartyFrameSlot/partyFrameGrid1:PartyFrameDragHandler,CanvasGroup",
             ["PartySceneController.partyFrameGrid2"] = "canvas/partyFrameSlot2:PartyFrameSlot/partyFrameGrid2:PartyFrameDragHandler,CanvasGroup",
             ["PartySceneController.partyFrameGrid3"] = "canvas/partyFrameSlot3:PartyFrameSlot/partyFrameGrid3:PartyFrameDragHandler,CanvasGroup",
-            ["PartyEditSceneController.frame1"] = "canvas@0,0/frame1",
+            ["PartyEditSceneController.frame1"] = "canvas@0,0:PartyCardChangeHandler/frame1",
             ["PartyEditSceneController.frame2"] = "canvas/frame2",
             ["PartyEditSceneController.frame3"] = "canvas/frame3",
             ["PartyEditSceneController.scrollZone"] = "canvas/scrollZone@850,320",
@@ -54,6 +55,17 @@ namespace UnityEngine
             ["QuestSceneController.screenArea"] = "screenArea@screen",
             ["DungeonSceneController.screenArea"] = "screenArea@screen",
             ["ScrollZone.scrollPanel"] = "scrollPanel",
+            ["StoreroomSceneController.scrollZoneObject"] = "scrollZoneObject:ScrollZone",
+            ["PrefaceSceneController.text1"] = "text1:ModifyableBehaviou",
+            ["PrefaceSceneController.text2"] = "text2:ModifyableBehaviou",
+            ["PrefaceSceneController.text3"] = "text3:ModifyableBehaviou",
+            ["PrefaceSceneController.text4"] = "text4:ModifyableBehaviou",
+            ["BattlePartyFrame.cardContainer"] = "cardContainer:ModifyableBehaviou",
+            ["BattleSceneController.hitRedEffect"] = "hitRedEffect:ModifyableBehaviou",
+            ["BattleSceneController.attackEffect"] = "attackEffect:Animator",
+            ["ScrollZone"] = ".:ScrollRect",
+            ["CommonFrameTab"] = ".:Toggle",
+            ["Player"] = ".:Animator",
             ["PartyCardSlot.scrollRect"] = "",
             ["GearSlot.scrollRect"] = "",
             ["GearSlot.controller"] = "",
@@ -75,6 +87,8 @@ namespace UnityEngine
             ["BagSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["HotelSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["MercenaryCampSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["MailSceneController"] = "backButton:Button click=SceneBackButtonClick",
+            ["GuildSceneController"] = "backButton:Button click=SceneBackButtonClick",
             ["MarketplaceSceneController"] = "decreaseButton:Button hold=decreaseDown;increaseButton:Button hold=increaseDown",
             ["WarInviteAllyGiftSceneController"] = "woodDecreaseButton:Button hold=woodDecreaseDown;woodIncreaseButton:Button hold=woodIncreaseDown;"
                 + "mineralDecreaseButton:Button hold=mineralDecreaseDown;mineralIncreaseButton:Button hold=mineralIncreaseDown;"
@@ -83,6 +97,33 @@ namespace UnityEngine
             ["EvoCardSlot"] = "grid:EvoCardDragHandler,CanvasGroup",
             ["UpgradeCardSlot"] = "grid:UpgradeCardDragHandler,CanvasGroup",
         };
+
+        // What a prefab carries besides a component named like it: by path, or by folder.
+        static readonly Dictionary<string, string> prefabs = new Dictionary<string, string>
+        {
+            ["Prefabs/cardupgrade/CardUpgradeFrameSlot"] = "UpgradeCardSlot",
+            ["Prefabs/cardevo/CardEvoFrameSlot"] = "EvoCardSlot",
+            ["Prefabs/gear/GearAlbumSlot"] = "GearSlot",
+            ["Prefabs/partyedit/PartyCardFrameSlot"] = "PartyCardSlot",
+            ["Prefabs/map"] = "TiledMap",
+            ["Prefabs/quest/TaskFlag"] = "ModifyableBehaviou",
+            ["Prefabs/quest/TownButton"] = "Button",
+            ["Prefabs/common/transparentButton"] = "Button",
+            ["Prefabs/common/CommonBuyButton"] = "Button",
+            ["Prefabs/arena/arenaToggle"] = "Toggle",
+            ["Prefabs/mail/MailTick"] = "Toggle",
+            ["Prefabs/mail/MailTouchArea"] = "Button",
+            ["Prefabs/prebattle/BattleButton"] = "Button",
+            ["Prefabs/prebattle/RetreatButton"] = "Button",
+            ["Prefabs/prebattle/PartyButton"] = "Button",
+            ["Prefabs/battle/CureEffect"] = "Animator",
+            ["Prefabs/battle/ConfuseEffect"] = "Animator",
+            ["Prefabs/battle/MagicAttackEffect"] = "Animator",
+            ["Prefabs/battle/BattleSkillGood"] = "Animator",
+        };
+
+        internal static string Carried(string path) =>
+            prefabs.TryGetValue(path, out var n) || prefabs.TryGetValue(path.Substring(0, Math.Max(0, path.LastIndexOf('/'))), out n) ? n : null;
 
         // Makes the children that the asset gives an object carrying c.
         internal static void Children(Component c, int depth)
@@ -170,7 +211,7 @@ namespace UnityEngine
                 bool screen = bits[0].EndsWith("@screen");
                 if (screen) bits[0] = bits[0].Substring(0, bits[0].Length - "@screen".Length);
                 var at = screen ? new[] { bits[0] } : bits[0].Split('@');
-                var next = t.FindRaw(at[0]);
+                var next = at[0] == "." ? t : t.FindRaw(at[0]);
                 if (next == null) { next = Placeholders.NewObject(at[0], t).transform; next.localPosition = Vector3.zero; }
                 if (at.Length > 1) { var xy = at[1].Split(','); next.localPosition = new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0); }
                 t = next;

@@ -170,7 +170,7 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject go;
-        [NonSerialized] internal bool awoken, started, enabledState, implicitAdded;
+        [NonSerialized] internal bool awoken, started, enabledState;
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public string tag { get => go.tag; set => go.tag = value; }

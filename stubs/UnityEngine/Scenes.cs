@@ -132,6 +132,8 @@ namespace UnityEngine
                 g.transform.position = NextSpot();
                 var t = Engine.FindType(n, typeof(MonoBehaviour));
                 if (t != null) AddFilled(g, t, 0);
+                var carried = MissingAssets.Carried(path);
+                if (carried != null) AddFilled(g, Engine.FindType(carried, typeof(Component)), 0);
                 return g;
             }
             finally { Engine.building--; }
@@ -152,25 +154,23 @@ namespace UnityEngine
             if (type == typeof(Collider2D)) return typeof(BoxCollider2D);
             if (type == typeof(Renderer)) return typeof(SpriteRenderer);
             if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic)) return typeof(UI.Image);
-            if (type == typeof(UI.Selectable)) return typeof(UI.Button);
             if (type.IsInterface || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             return type;
         }
 
-        // GetComponent on a placeholder object adds a missing component blank (not one that is a sibling kind of a game component already there).
+        // GetComponent on a placeholder object adds a missing engine part blank (the image, text, collider or canvas that
+        // the asset's object carries); what acts (the game's components, buttons, toggles, input fields, scroll views,
+        // animators) comes only from MissingAssets, and otherwise is not there.
         internal static Component AutoAdd(GameObject go, Type type)
         {
             var t = Concrete(type);
-            if (t == null) return null;
+            if (t == null || IsGame(t) || typeof(UI.Selectable).IsAssignableFrom(t) || t == typeof(UI.ScrollRect) || t == typeof(Animator)) return null;
             if (t == typeof(RectTransform)) return Engine.ReplaceTransform(go);
             if (typeof(Transform).IsAssignableFrom(t)) return null;
-            foreach (var c in go.comps)
-                for (var x = c.GetType().BaseType; x != null && IsGame(x); x = x.BaseType)
-                    if (x.IsAssignableFrom(t)) return null;
             Component added;
             Engine.building++;
-            try { added = AddFilled(go, t, 1); if (added != null) added.implicitAdded = true; }
+            try { added = AddFilled(go, t, 1); }
             finally { Engine.building--; }
             if (go.activeInHierarchy) Engine.Activate(go);
             return added;
