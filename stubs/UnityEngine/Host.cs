@@ -199,7 +199,9 @@ namespace UnityEngine.StandIn
             if (clickObj == null && downObj == null && upObj == null)
             {
                 var p = g.transform.position;
-                Input.Press(p);
+                Input.Hold(p);
+                Frame();
+                Input.Release();
                 Settle();
                 return "pressed the mouse at (" + p.x.ToString("0.#", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0.#", CultureInfo.InvariantCulture) + ") on " + path;
             }

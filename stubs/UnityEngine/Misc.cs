@@ -103,8 +103,6 @@ namespace UnityEngine
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static int keysFrame = -1;
         internal static void Reset() { mousePos = Vector3.zero; downFrame = upFrame = keysFrame = -1; keysDown.Clear(); }
-        // Presses the mouse at p on the next frame and releases it on the one after.
-        internal static void Press(Vector2 p) { mousePos = p; downFrame = Time.frameCount + 1; upFrame = Time.frameCount + 2; }
         // A finger held down at p from the next frame, and lifted on the frame after Release.
         internal static void Hold(Vector2 p) { mousePos = p; downFrame = Time.frameCount + 1; upFrame = int.MaxValue; }
         internal static void Release() { upFrame = Time.frameCount + 1; }
