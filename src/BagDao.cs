@@ -64,9 +64,12 @@ public class BagDao
 			webRQ = rq,
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs) {
-				var result = JsonConvert.DeserializeObject<LomResponse<Card>>(webRs.Text);
-				
-				callback.Invoke(result);
+				if(webRs.StatusCode == WebRS.STATUS_SUCCESS)
+				{
+					var result = JsonConvert.DeserializeObject<LomResponse<Card>>(webRs.Text);
+					
+					callback.Invoke(result);
+				}
 			}
 		};
 	}
