@@ -44,8 +44,7 @@ public class BattlePartyFrame : ModifyableBehaviou
     float initY;
 
     /// <summary>
-    /// Keyed by combo id; the top frame skips duplicate ids, the bottom frame adds them all, so a
-    /// duplicate id there throws.
+    /// Keyed by combo id; both frames skip duplicate ids.
     /// </summary>
     Dictionary<int, GameObject> comboSpriteMap = new Dictionary<int, GameObject>(); // <combo_id, sprite go>
     /// <summary>
@@ -251,6 +250,11 @@ public class BattlePartyFrame : ModifyableBehaviou
         {
             foreach (ComboSkill comboSkill in comboSkills)
             {
+                if (comboSpriteMap.ContainsKey(comboSkill.id))
+                {
+                    continue;
+                }
+
                 GameObject comboicon = LomImage.Create(controller, frameSprite, comboX, 26.5f, 38, 38, comboSkill.icon);
                 comboicon.AddComponent<ModifyableBehaviou>();
                 comboX += 42;
