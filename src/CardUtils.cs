@@ -95,7 +95,7 @@ public class CardUtils
 		userCardsData [questMode].Clear ();
 		var cards = GameUserSession.Instance.cardsData [questMode];
 		foreach (var card in cards) {
-			addUserCard(card);
+			addUserCard(card, questMode);
 		}
 		refreshEvoCards (questMode);
 		separatePartyCards (questMode);
@@ -110,12 +110,11 @@ public class CardUtils
 	}
 
 	/// <summary>
-	/// Files the card under the session's current mode rather than under the mode being refreshed.
-	/// The two must match or the card lands in the wrong bucket.
+	/// Files the card under the mode being refreshed.
 	/// </summary>
-	private static void addUserCard(Card card) {
+	private static void addUserCard(Card card, QuestMode questMode) {
 		int templateId = card.cardTemplate.id;
-		var questUserCardsData = userCardsData [GameUserSession.Instance.sessionUser.questMode];
+		var questUserCardsData = userCardsData [questMode];
 		if (!questUserCardsData.ContainsKey (templateId)) {
 			var templateCards = new List<Card> ();
 			questUserCardsData.Add (templateId, templateCards);
