@@ -121,15 +121,21 @@ public class ChatSceneController : BaseSceneController
 
     public void display(ChatMessage chatMessage)
     {
-        msgs.Enqueue(chatMessage);
+        lock (msgs)
+        {
+            msgs.Enqueue(chatMessage);
+        }
     }
 
     private void doDisplay()
     {
-        while (msgs.Count > 0)
+        lock (msgs)
         {
-            ChatMessage chatMessage = msgs.Dequeue();
-            displayMessage(chatMessage);
+            while (msgs.Count > 0)
+            {
+                ChatMessage chatMessage = msgs.Dequeue();
+                displayMessage(chatMessage);
+            }
         }
     }
 
