@@ -142,8 +142,12 @@ public class DungeonDao
 			webRQ = rq,
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs) {
-				// Parsed with no status check, and both party lists must be present or the loops
+				// Parsed only on success, and both party lists must be present or the loops
 				// throw.
+				if(webRs.StatusCode != WebRS.STATUS_SUCCESS)
+				{
+					return;
+				}
 				var result = JsonConvert.DeserializeObject<BattleResult>(webRs.Text);
 				
 				foreach (Party party in result.attackerParties)
