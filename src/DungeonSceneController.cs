@@ -836,7 +836,7 @@ public class DungeonSceneController : BaseSceneController {
 			smallChatRoom.openButton.interactable = true;
 			townButton.interactable = true;
 			rechargeSprite.button.interactable = true;
-			noticeSprite.interactable = userNoticeInfo.unreadSize > 0;
+			noticeSprite.interactable = userNoticeInfo != null && userNoticeInfo.unreadSize > 0;
 			if (LomSceneManager.GetCurrentBreadcrumb().SceneType != typeof(DungeonSceneController)) {
 				DiableButtons();
 			}
