@@ -52,14 +52,13 @@ public class DungeonUtils
 	}
 
 	/// <summary>
-	/// Scans rows from the bottom up and returns the first match. Row 0 is never checked, since the
-	/// loop stops before it.
+	/// Scans rows from the bottom up and returns the first match. Row 0 is checked last.
 	/// </summary>
 	public static LomTMXTile findLastStronghold(LomTmxHandler lomTmxHandler) {
 		LomTMXLayer collisionLayer = lomTmxHandler.getCollisionLayer ();
 		List<LomTMXLayer> layers = lomTmxHandler.getLayers ();
 		LomTMXLayer backgroundLayer = layers [layers.Count - 2];
-		for (int rowIndex = backgroundLayer.TileRows - 1; rowIndex > 0; rowIndex --) {
+		for (int rowIndex = backgroundLayer.TileRows - 1; rowIndex >= 0; rowIndex --) {
 			for (int colIndex = 0; colIndex < backgroundLayer.TileCols; colIndex ++) {
 				LomTMXTile backgroundTmxTile = backgroundLayer.getTMXTile (colIndex, rowIndex);
 				if (backgroundTmxTile != null && backgroundTmxTile.Gid == STRONGHOLD_GID) {
