@@ -73,7 +73,7 @@ public class EvoCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 			// more than 50 pixels to the right is sent back to the list.
 			if (transform.parent == startParent) {
 				if (!slot.isInScrollRect) {
-					if (eventData.position.x - startPosition.x > 50f && slot.Card != null) {						
+					if ((eventData.position.x - startEventPosition.x) * faction > 50f && slot.Card != null) {						
 						ExecuteEvents.ExecuteHierarchy<IEvoCardHasChanged>(gameObject, null, (x,y)=>x.HasChanged(slot.Card, slot.slotNum, 0));
 
 						slot.Card = null;
