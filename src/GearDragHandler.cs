@@ -114,7 +114,7 @@ public class GearDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 				if (!slot.isInScrollRect)
 				{
 					// dragged to the right: take the gear off
-					if (eventData.position.x - startPosition.x > 30f && slot.Gear != null)
+					if ((eventData.position.x - startEventPosition.x) * faction > 30f && slot.Gear != null)
 					{
 						ExecuteEvents.ExecuteHierarchy<IGearHasChanged>(gameObject, null, (x, y) => x.HasChanged(slot.Gear, null, slot.GridNumber, 0));
 						slot.Gear = null;
