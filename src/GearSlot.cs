@@ -72,7 +72,7 @@ public class GearSlot : MonoBehaviour, IDropHandler
 					// Whichever slot is in the list gets its sprite rebuilt at list size.
 					if (this.tag != "Player")
 					{
-						ChangeGearType(this);
+						beingGraggedSLot.ChangeGearType(this);
 					}
 					else if (oldSlot.tag != "Player")
 					{
