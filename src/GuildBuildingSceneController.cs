@@ -117,6 +117,7 @@ public class GuildBuildingSceneController : BaseSceneController
         {
             Button buildButton = UiUtils.createALBButton(canvas.gameObject,
                 GuildBuildingSceneController.cameraWidth - 150, GuildBuildingSceneController.cameraHeight - buildButtonY, "建造");
+            buildButtonY += 80;
             buildButton.onClick.AddListener(delegate
             {
                 SoundManager.Instance.play(SoundEnum.BUTTON_CLICK2);
@@ -168,8 +169,8 @@ public class GuildBuildingSceneController : BaseSceneController
             showWarInfo(warInfo);
             if (warInfo.participantStatus == GuildTownWarInfo.ParticipantStatus.Pendding)
             {
-                // The join button takes the build button's slot; buildButtonY is raised after it,
-                // but the build button has already been placed by then.
+                // The join button takes the build button's slot when there is none; otherwise
+                // buildButtonY was already raised, so it sits below the build button.
                 Button joinButton = UiUtils.createALBButton(canvas.gameObject,
                 GuildBuildingSceneController.cameraWidth - 150, GuildBuildingSceneController.cameraHeight - buildButtonY, "参战");
                 joinButton.onClick.AddListener(delegate
