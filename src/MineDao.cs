@@ -191,8 +191,11 @@ public class MineDao
 			rqParams=rqParams,
 			callback = delegate(WebRS webRs)
 			{
-				// Read as a bare BattleResult with no status check; the callback is called even
-				// for an error reply, if it parses.
+				// Read as a bare BattleResult, only on a successful request.
+				if (webRs.StatusCode != WebRS.STATUS_SUCCESS)
+				{
+					return;
+				}
 				BattleResult result = JsonConvert.DeserializeObject<BattleResult>(webRs.Text);
 
 				foreach (Party party in result.attackerParties)
