@@ -136,15 +136,19 @@ public class MusicManager : MonoBehaviour
                 clip = questbattle;
                 break;
         }
-        // Stopping only clears the timers if the last track played was the main theme.
+        // Replacing the main theme clears its replay timers, as stopping it does.
+        if (currentMusicEnum == MusicEnum.MAIN_BG)
+        {
+            clearUpdateHandlerRequested = true;
+        }
         currentMusicEnum = musicEnum;
         musicSource.clip = clip;
         musicSource.loop = loop;
         musicSource.Play();
         if (currentMusicEnum == MusicEnum.MAIN_BG)
         {
-            // Each play of the main theme registers another timer; earlier ones are cleared only
-            // by stopMusic while the main theme is current.
+            // Each play of the main theme registers another timer; earlier ones are cleared by
+            // stopMusic or the next playMusic while the main theme is current.
             schedulingPlayMain();
         }
     }
