@@ -81,7 +81,7 @@ public class PartyCardDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHand
                 {
                     // Dragging a party card more than 50 units to the right and dropping it back
                     // on its own slot removes it from the party (toGrid 0).
-                    if (eventData.position.x - startPosition.x > 50 
+                    if ((eventData.position.x - startEventPosition.x) * faction > 50 
                         && slot.Card != null)
                     {
                         ExecuteEvents.ExecuteHierarchy<IPartyCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(slot.PartyNumber, slot.Card, slot.GridNumber, 0));
