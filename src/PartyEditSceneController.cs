@@ -308,9 +308,9 @@ public class PartyEditSceneController : BaseSceneController
 	private void startUserGuideIfApplicable()
 	{
 		int guideIndex = sessionUser.userGuideIndex;
-		// The guide overlay shows for any guide index below 5; step 2 is only reached through
+		// The guide overlay shows only for guide index 3; step 2 is only reached through
 		// UpdateTopBar while the index is 3.
-		bool shouldStartUserGuide = guideIndex < 5;
+		bool shouldStartUserGuide = guideIndex == 3;
 		if (shouldStartUserGuide)
 		{
 			userGuideMask = UserGuideMask.Create(canvas.gameObject);
