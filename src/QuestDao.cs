@@ -130,8 +130,11 @@ public class QuestDao
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs)
 			{
-				// Read as a bare BattleResult with no HTTP or status check; a null party list
-				// throws in the loops below.
+				// Read as a bare BattleResult, only on a successful request.
+				if (webRs.StatusCode != WebRS.STATUS_SUCCESS)
+				{
+					return;
+				}
 				BattleResult result = JsonConvert.DeserializeObject<BattleResult>(webRs.Text);
 
 				foreach (Party party in result.attackerParties)
