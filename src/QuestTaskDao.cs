@@ -166,6 +166,7 @@ public class QuestTaskDao
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs)
 			{
+				if (webRs.StatusCode != WebRS.STATUS_SUCCESS) return;
 				BattleResult result = JsonConvert.DeserializeObject<BattleResult>(webRs.Text);
 				
 				foreach (Party party in result.attackerParties)
