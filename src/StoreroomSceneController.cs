@@ -287,7 +287,7 @@ public class StoreroomSceneController : BaseSceneController
         bool applicable = index < 4; // 大于等于4代表已经走完，这个界面对应数值2
 
 		// 启动用户指引
-        if (applicable) {
+        if (applicable && userGuideReceiveButton != null) {
             userGuideMask = UserGuideMask.Create(canvas.gameObject);
         } else {
             return;
