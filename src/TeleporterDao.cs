@@ -82,7 +82,9 @@ public class TeleporterDao
                     // link is missing.
                     while (next != null)
                     {
-                        // Add throws if the same start map is reached twice for one destination.
+                        // The walk ends when a start map is reached a second time for one destination.
+                        if (toMaps.ContainsKey(next.map.id))
+                            break;
                         toMaps.Add(next.map.id, next);
                         if (next != null && oneWayMaps2Teleporters.ContainsKey(next))
                             next = oneWayMaps2Teleporters[next];
