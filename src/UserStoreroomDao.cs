@@ -27,7 +27,11 @@ public class UserStoreroomDao
                 QuestMode questMode = gameUserSession.sessionUser.questMode;
                 ICollection<Card> cardCollection = gameUserSession.cardsData[questMode];
 
-                // No status check. The response is parsed as a card list whatever the HTTP status.
+                // The response is parsed as a card list only on success.
+                if (webRs.StatusCode != WebRS.STATUS_SUCCESS)
+                {
+                    return;
+                }
                 List<Card> newCards = JsonConvert.DeserializeObject<List<Card>>(webRs.Text);
                 foreach (Card newCard in newCards)
                 {
