@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 public class UserVarDao
@@ -68,7 +69,7 @@ public class UserVarDao
     public static float getFloat(string key)
     {
         string value = getValue(key);
-        // float.Parse uses the current culture, so the decimal separator depends on the device.
-        return float.Parse(value);
+        // Parsed with the invariant culture, so the decimal separator is always a dot.
+        return float.Parse(value, CultureInfo.InvariantCulture);
     }
 }
