@@ -240,6 +240,7 @@ public class WarSceneController : BaseSceneController
     /// </summary>
     void scheduleShowNextBattle(ScrollZone scrollZone, BattleReplay currentReplay)
     {
+        bool settled = false;
         TimerHandler timerHandler = new TimerHandler((pTimerHandler, secondPassed) =>
         {
             if (currentReplay.time > 0)
@@ -251,13 +252,17 @@ public class WarSceneController : BaseSceneController
             }
             else
             {
-                if (currentReplay.leftPalyerWin)
+                if (!settled)
                 {
-                    rightSideSize--;
-                }
-                else
-                {
-                    leftSideSize--;
+                    settled = true;
+                    if (currentReplay.leftPalyerWin)
+                    {
+                        rightSideSize--;
+                    }
+                    else
+                    {
+                        leftSideSize--;
+                    }
                 }
                 leftAmountText.text = leftSideSize + string.Empty;
                 rightAmountText.text = rightSideSize + string.Empty;
