@@ -68,13 +68,17 @@ public class SmallChatRoom : MonoBehaviour {
 	}
 	public void display(ChatMessage chatMessage)
 	{
-		msgs.Enqueue(chatMessage);
+		lock(msgs)
+		{
+			msgs.Enqueue(chatMessage);
+		}
 	}
 
 	void doDisplay()
 	{
 		// Each message pushes the top line to the second and drops the old second. Null entries
 		// are skipped. Queued messages show on the next Update.
+		lock(msgs)
 		while(msgs.Count>0)
 		{
 			ChatMessage msg=msgs.Dequeue();
