@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -70,7 +71,8 @@ public class ConfigDao {
 
 	public static float getFloat(string key) {
 		string value = getValue (key);
-		// float.Parse and bool.Parse follow the current culture and throw on malformed text.
-		return float.Parse (value);
+		// Parsed with the invariant culture, so the decimal separator is always a dot; malformed
+		// text throws.
+		return float.Parse (value, CultureInfo.InvariantCulture);
 	}
 }
