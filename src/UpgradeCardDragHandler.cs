@@ -66,7 +66,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 				if (!slot.isInScrollRect) {
 					// A grid card dragged more than 40 scaled units to the right goes back to the
 					// list.
-					if ((eventData.position.x - startPosition.x) * faction > 40f && slot.Card != null) {
+					if ((eventData.position.x - startEventPosition.x) * faction > 40f && slot.Card != null) {
 						
 						ExecuteEvents.ExecuteHierarchy<IUpgradeCardHasChanged>(gameObject, null, (x,y)=>x.HasChanged(slot.Card, slot.slotNum, 0));
 
@@ -83,7 +83,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 				if (slot.isInScrollRect) {
 					// A list card dragged more than 60 scaled units to the left goes to the first
 					// empty support slot, but only while a main card is set.
-					if ((startPosition.x - eventData.position.x) * faction > 60f && slot.Card != null && slot.controller.mainCardSlot.Card != null) {
+					if ((startEventPosition.x - eventData.position.x) * faction > 60f && slot.Card != null && slot.controller.mainCardSlot.Card != null) {
 						
 						//find an empty support card slot
 						UpgradeCardSlot targetSupportCardSlot = null;
