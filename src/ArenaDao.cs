@@ -60,6 +60,10 @@ public class ArenaDao
 			webRQ = rq,
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs) {
+				if(webRs.StatusCode != WebRS.STATUS_SUCCESS)
+				{
+					return;
+				}
 				var result = JsonConvert.DeserializeObject<LomResponse<BattleResult>>(webRs.Text);
 				// Parties are organized only on status 0; on any other status the raw response is
 				// still passed to the callback.
