@@ -55,6 +55,8 @@ namespace UnityEngine
             ["QuestSceneController.screenArea"] = "screenArea@screen",
             ["DungeonSceneController.screenArea"] = "screenArea@screen",
             ["ScrollZone.scrollPanel"] = "scrollPanel",
+            ["ScrollZone.scrollbar"] = ".",
+            ["QuestSceneController.scrollPanel"] = "scrollPanel:ModifyableBehaviou",
             ["StoreroomSceneController.scrollZoneObject"] = "scrollZoneObject:ScrollZone",
             ["PrefaceSceneController.text1"] = "text1:ModifyableBehaviou",
             ["PrefaceSceneController.text2"] = "text2:ModifyableBehaviou",
