@@ -9,7 +9,7 @@ public class EvoCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 	/// Maps screen pixels to a reference width of 1136. It is read once, when the component is
 	/// created.
 	/// </summary>
-	private float faction = 1136.0f / Screen.width;
+	private float scaleFactor = 1136.0f / Screen.width;
 	
 	private Vector2 startPosition;
 	private Vector2 startEventPosition;
@@ -58,7 +58,7 @@ public class EvoCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 			EvoCardSlot currentSlot = GetComponentInParent <EvoCardSlot>();
 			currentSlot.scrollRect.OnDrag (eventData);
 		} else {
-			transform.position = eventData.position * faction;
+			transform.position = eventData.position * scaleFactor;
 		}
 	}
 	public void OnEndDrag(PointerEventData eventData) {
@@ -73,7 +73,7 @@ public class EvoCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler
 			// more than 50 pixels to the right is sent back to the list.
 			if (transform.parent == startParent) {
 				if (!slot.isInScrollRect) {
-					if ((eventData.position.x - startEventPosition.x) * faction > 50f && slot.Card != null) {						
+					if ((eventData.position.x - startEventPosition.x) * scaleFactor > 50f && slot.Card != null) {						
 						ExecuteEvents.ExecuteHierarchy<IEvoCardHasChanged>(gameObject, null, (x,y)=>x.HasChanged(slot.Card, slot.slotNum, 0));
 
 						slot.Card = null;

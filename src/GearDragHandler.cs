@@ -16,7 +16,7 @@ public class GearDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 	/// Turns screen pixels into a 1136-wide reference layout. It is set once when the component is
 	/// created, so a later screen resize is not picked up.
 	/// </summary>
-	private float faction = 1136f / Screen.width;
+	private float scaleFactor = 1136f / Screen.width;
 
 	public static bool ShouldScroll
 	{
@@ -82,7 +82,7 @@ public class GearDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 		}
 		else if (canDrag)
 		{
-			transform.position = eventData.position * faction;
+			transform.position = eventData.position * scaleFactor;
 		}
 	}
 
@@ -114,7 +114,7 @@ public class GearDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 				if (!slot.isInScrollRect)
 				{
 					// dragged to the right: take the gear off
-					if ((eventData.position.x - startEventPosition.x) * faction > 30f && slot.Gear != null)
+					if ((eventData.position.x - startEventPosition.x) * scaleFactor > 30f && slot.Gear != null)
 					{
 						ExecuteEvents.ExecuteHierarchy<IGearHasChanged>(gameObject, null, (x, y) => x.HasChanged(slot.Gear, null, slot.GridNumber, 0));
 						slot.Gear = null;

@@ -16,7 +16,7 @@ public class PartyCardDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHand
     /// This flag is static, so all cards share one drag mode and PartyCardSlot.OnDrop reads it.
     /// </summary>
     private static bool shouldScroll;
-    float faction = 1136f / Screen.width;
+    float scaleFactor = 1136f / Screen.width;
 
     public static bool ShouldScroll
     {
@@ -61,7 +61,7 @@ public class PartyCardDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHand
         }
         else
         {
-            transform.position = eventData.position * faction;
+            transform.position = eventData.position * scaleFactor;
         }
     
     }
@@ -81,7 +81,7 @@ public class PartyCardDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHand
                 {
                     // Dragging a party card more than 50 units to the right and dropping it back
                     // on its own slot removes it from the party (toGrid 0).
-                    if ((eventData.position.x - startEventPosition.x) * faction > 50 
+                    if ((eventData.position.x - startEventPosition.x) * scaleFactor > 50 
                         && slot.Card != null)
                     {
                         ExecuteEvents.ExecuteHierarchy<IPartyCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(slot.PartyNumber, slot.Card, slot.GridNumber, 0));

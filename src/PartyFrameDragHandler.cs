@@ -13,7 +13,7 @@ public class PartyFrameDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHan
     /// Scales screen pixels to a 1136-unit reference width, read once when the component is
     /// created; a later resize is not picked up.
     /// </summary>
-    float faction = 1136f / Screen.width;
+    float scaleFactor = 1136f / Screen.width;
     
     public void OnBeginDrag(PointerEventData eventData)
     {
@@ -30,7 +30,7 @@ public class PartyFrameDragHandler : MonoBehaviour,  IBeginDragHandler, IDragHan
 	{
 		// Only the vertical position follows the pointer, so frames move up and down within their
 		// column.
-		transform.position = new Vector2(transform.position.x, eventData.position.y * faction);
+		transform.position = new Vector2(transform.position.x, eventData.position.y * scaleFactor);
 	}
 
 	public void OnEndDrag(PointerEventData eventData)

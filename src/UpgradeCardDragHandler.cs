@@ -9,7 +9,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 	/// Reference width of 1136 divided by the screen width, used to turn pointer pixels into scaled
 	/// distances; it is read once.
 	/// </summary>
-	private float faction = 1136.0f / Screen.width;
+	private float scaleFactor = 1136.0f / Screen.width;
 	
 	private Vector2 startPosition;
 	private Vector2 startEventPosition;
@@ -53,7 +53,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 			UpgradeCardSlot currentSlot = GetComponentInParent <UpgradeCardSlot>();
 			currentSlot.scrollRect.OnDrag (eventData);
 		} else {
-			transform.position = eventData.position * faction;
+			transform.position = eventData.position * scaleFactor;
 		}
 	}
 	public void OnEndDrag(PointerEventData eventData) {
@@ -66,7 +66,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 				if (!slot.isInScrollRect) {
 					// A grid card dragged more than 40 scaled units to the right goes back to the
 					// list.
-					if ((eventData.position.x - startEventPosition.x) * faction > 40f && slot.Card != null) {
+					if ((eventData.position.x - startEventPosition.x) * scaleFactor > 40f && slot.Card != null) {
 						
 						ExecuteEvents.ExecuteHierarchy<IUpgradeCardHasChanged>(gameObject, null, (x,y)=>x.HasChanged(slot.Card, slot.slotNum, 0));
 
@@ -83,7 +83,7 @@ public class UpgradeCardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHan
 				if (slot.isInScrollRect) {
 					// A list card dragged more than 60 scaled units to the left goes to the first
 					// empty support slot, but only while a main card is set.
-					if ((startEventPosition.x - eventData.position.x) * faction > 60f && slot.Card != null && slot.controller.mainCardSlot.Card != null) {
+					if ((startEventPosition.x - eventData.position.x) * scaleFactor > 60f && slot.Card != null && slot.controller.mainCardSlot.Card != null) {
 						
 						//find an empty support card slot
 						UpgradeCardSlot targetSupportCardSlot = null;
