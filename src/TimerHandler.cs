@@ -5,19 +5,19 @@ public class TimerHandler
 {
 	public bool timerCallbackTriggered;
 
-	private Action<TimerHandler, int> callball;
+	private Action<TimerHandler, int> callback;
 	private int time;
 	private int remainTime;
 
-	public TimerHandler (int time, Action<TimerHandler, int> callball)
+	public TimerHandler (int time, Action<TimerHandler, int> callback)
 	{
-		this.callball = callball;
+		this.callback = callback;
 		this.time = time;
 		this.remainTime = time;
 	}
 
-	public TimerHandler (Action<TimerHandler, int> callball)
-		: this(1,callball)
+	public TimerHandler (Action<TimerHandler, int> callback)
+		: this(1,callback)
 	{
 	
 	}
@@ -30,7 +30,7 @@ public class TimerHandler
 			if (remainTime <= 0) {
 				timerCallbackTriggered = true;
 			
-				callball.Invoke (this, secondPassed);
+				callback.Invoke (this, secondPassed);
 			
 			}
 		}
