@@ -604,7 +604,7 @@ public class DungeonSceneController : BaseSceneController {
 					// dungeonSwitch blocks new taps while the teleport animation plays and the
 					// floor scene reloads.
 					dungeonSwitch = true;
-					DiableButtons();
+					DisableButtons();
 					player.teleport(delegate () {
 						LomSceneManager.replaceScene(this, typeof(DungeonSceneController), new Dictionary<string, object>());
 					});
@@ -658,7 +658,7 @@ public class DungeonSceneController : BaseSceneController {
 							BackToQuest();
 						} else {
 							dungeonSwitch = true;
-							DiableButtons();
+							DisableButtons();
 							player.teleport(delegate () {
 								LomSceneManager.replaceScene(this, typeof(DungeonSceneController), new Dictionary<string, object>());
 							});
@@ -838,7 +838,7 @@ public class DungeonSceneController : BaseSceneController {
 			rechargeSprite.button.interactable = true;
 			noticeSprite.interactable = userNoticeInfo != null && userNoticeInfo.unreadSize > 0;
 			if (LomSceneManager.GetCurrentBreadcrumb().SceneType != typeof(DungeonSceneController)) {
-				DiableButtons();
+				DisableButtons();
 			}
 		} else {
 			smallChatRoom.openButton.interactable = false;
@@ -848,7 +848,7 @@ public class DungeonSceneController : BaseSceneController {
 		}
 	}
 
-	private void DiableButtons()
+	private void DisableButtons()
 	{
 		smallChatRoom.openButton.enabled = false;
 		townButton.enabled = false;
@@ -989,7 +989,7 @@ public class DungeonSceneController : BaseSceneController {
 					WebTransaction transaction = DungeonDao.quit(delegate (bool isServerOk) {
 						if (isServerOk) {
 							dungeonQuited = true;
-							DiableButtons();
+							DisableButtons();
 							player.teleport(delegate () {
 								BackToQuest();
 							});

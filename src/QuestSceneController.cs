@@ -1048,7 +1048,7 @@ public class QuestSceneController : BaseSceneController
             // The scene is marked quit before teleporting so taps during the animation cannot
             // start a new route.
             sceneQuited = true;
-            DiableButtons();
+            DisableButtons();
             player.teleport(() =>
             {
                 Dictionary<string, object> param = new Dictionary<string, object>();
@@ -1493,7 +1493,7 @@ public class QuestSceneController : BaseSceneController
             // non-interactable.
             if (LomSceneManager.GetCurrentBreadcrumb().SceneType != typeof(QuestSceneController))
             {
-                DiableButtons();
+                DisableButtons();
             }
         } else
         {
@@ -1504,7 +1504,7 @@ public class QuestSceneController : BaseSceneController
         }
     }
 
-    private void DiableButtons()
+    private void DisableButtons()
     {
         smallChatRoom.openButton.enabled = false;
         townButton.enabled = false;
