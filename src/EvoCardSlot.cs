@@ -44,9 +44,9 @@ public class EvoCardSlot : MonoBehaviour, IDropHandler {
 
 			if (beingDraggedObjectParentTrans.tag != "Player") {
 				
-				EvoCardSlot beingGraggedSLot = beingDraggedObjectParentTrans.GetComponent <EvoCardSlot>();
+				EvoCardSlot beingDraggedSlot = beingDraggedObjectParentTrans.GetComponent <EvoCardSlot>();
 
-				if (!beingGraggedSLot.Card.locked) {
+				if (!beingDraggedSlot.Card.locked) {
 					//change parent within the same zone
 					beingDraggedObject.transform.SetParent(transform);
 					// The two objects trade parents: the dragged card goes into this slot, and
@@ -55,19 +55,19 @@ public class EvoCardSlot : MonoBehaviour, IDropHandler {
 
 					//change Card & CardFrame
 					Card tmpCard = this.Card;
-					this.Card = beingGraggedSLot.Card;
-					beingGraggedSLot.Card = tmpCard;
+					this.Card = beingDraggedSlot.Card;
+					beingDraggedSlot.Card = tmpCard;
 
 					CardFrame tmpCardFrame = this.CardFrame;
-					this.CardFrame = beingGraggedSLot.CardFrame;
-					beingGraggedSLot.CardFrame = tmpCardFrame;
+					this.CardFrame = beingDraggedSlot.CardFrame;
+					beingDraggedSlot.CardFrame = tmpCardFrame;
 					
 					// Must run after the swap: this.Card is now the dropped card, and the list
 					// slot now holds whatever card this grid slot had before.
-					this.ChangeCardType(beingGraggedSLot);
+					this.ChangeCardType(beingDraggedSlot);
 					
 					ExecuteEvents.ExecuteHierarchy<IEvoCardHasChanged>(gameObject, null, (x,y)=> {
-						x.HasChanged(this.card, beingGraggedSLot.slotNum, this.slotNum);
+						x.HasChanged(this.card, beingDraggedSlot.slotNum, this.slotNum);
 					});
 				} else {
 					controller.Alert("该卡片已被锁定，请解锁再进化！");

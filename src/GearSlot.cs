@@ -57,28 +57,28 @@ public class GearSlot : MonoBehaviour, IDropHandler
 			Transform oldSlot = newItemSelected.transform.parent;
 			if (this.tag == "Player" || oldSlot.tag == "Player")
 			{
-				GearSlot beingGraggedSLot = oldSlot.GetComponent<GearSlot>();
+				GearSlot beingDraggedSlot = oldSlot.GetComponent<GearSlot>();
 				// Gear is accepted only into a slot of its own type. The dragged slot must hold
 				// gear, or this throws.
-				if (this.GearType == beingGraggedSLot.Gear.gearType && GridNumber > 0)
+				if (this.GearType == beingDraggedSlot.Gear.gearType && GridNumber > 0)
 				{
 					// change gear
 					newItemSelected.transform.SetParent(gameObject.transform);
 					slotGrid.transform.SetParent(oldSlot);
 					var tmpGear = Gear;
-					Gear = beingGraggedSLot.Gear;
-					beingGraggedSLot.Gear = tmpGear;
+					Gear = beingDraggedSlot.Gear;
+					beingDraggedSlot.Gear = tmpGear;
 
 					// Whichever slot is in the list gets its sprite rebuilt at list size.
 					if (this.tag != "Player")
 					{
-						beingGraggedSLot.ChangeGearType(this);
+						beingDraggedSlot.ChangeGearType(this);
 					}
 					else if (oldSlot.tag != "Player")
 					{
-						ChangeGearType(beingGraggedSLot);
+						ChangeGearType(beingDraggedSlot);
 					}
-					ExecuteEvents.ExecuteHierarchy<IGearHasChanged>(gameObject, null, (x, y) => x.HasChanged(Gear, beingGraggedSLot.Gear, beingGraggedSLot.GridNumber, GridNumber));
+					ExecuteEvents.ExecuteHierarchy<IGearHasChanged>(gameObject, null, (x, y) => x.HasChanged(Gear, beingDraggedSlot.Gear, beingDraggedSlot.GridNumber, GridNumber));
 				}
 			}
 		}

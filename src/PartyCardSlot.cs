@@ -80,8 +80,8 @@ public class PartyCardSlot : MonoBehaviour, IDropHandler
             // ignored.
             if (tag == "Player" || partyCardSlot.tag == "Player")
             {
-                PartyCardSlot beingGraggedSLot = partyCardSlot.GetComponent<PartyCardSlot>();
-                if (IsInParty(beingGraggedSLot.GridNumber, beingGraggedSLot.Card))
+                PartyCardSlot beingDraggedSlot = partyCardSlot.GetComponent<PartyCardSlot>();
+                if (IsInParty(beingDraggedSlot.GridNumber, beingDraggedSlot.Card))
                 {
                     dragItem.transform.SetParent(transform);
                     // Swaps the visuals by moving the dragged item here and this slot's grid into
@@ -89,8 +89,8 @@ public class PartyCardSlot : MonoBehaviour, IDropHandler
                     slotGrid.transform.SetParent(partyCardSlot);
 
                     Card temp = this.Card;
-                    this.Card = beingGraggedSLot.Card;
-                    beingGraggedSLot.Card = temp;
+                    this.Card = beingDraggedSlot.Card;
+                    beingDraggedSlot.Card = temp;
 
                     // When a card crosses between the party and the scroll zone, the slot now in
                     // the party has its visual replaced by an avatar.
@@ -100,11 +100,11 @@ public class PartyCardSlot : MonoBehaviour, IDropHandler
                     }
                     else if (partyCardSlot.tag != "Player")
                     {
-                        ChangeCardType(beingGraggedSLot);
+                        ChangeCardType(beingDraggedSlot);
                     }
                     // Passes the card that has landed in this slot, with the source and target
                     // grid numbers.
-                    ExecuteEvents.ExecuteHierarchy<IPartyCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(partyNumber, card, beingGraggedSLot.GridNumber, this.GridNumber));
+                    ExecuteEvents.ExecuteHierarchy<IPartyCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(partyNumber, card, beingDraggedSlot.GridNumber, this.GridNumber));
                 }
                 else
                 {
@@ -135,14 +135,14 @@ public class PartyCardSlot : MonoBehaviour, IDropHandler
     /// Despite the name, returns false when a card from the scroll zone (grid 0) already has its
     /// template in the party; this blocks duplicates.
     /// </summary>
-    private bool IsInParty(int fromGridNumber, Card beingGraggedCard)
+    private bool IsInParty(int fromGridNumber, Card beingDraggedCard)
     {
         if (fromGridNumber == 0)
         {
             GameUserSession session = GameUserSession.Instance;
             QuestMode partyGrid = session.sessionUser.questMode;
             HashSet<int> inPartyCards = session.inPartyCardsData[partyGrid];
-            if (inPartyCards.Contains(beingGraggedCard.cardTemplate.id))
+            if (inPartyCards.Contains(beingDraggedCard.cardTemplate.id))
             {
                 return false;
             }

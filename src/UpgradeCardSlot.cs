@@ -67,10 +67,10 @@ public class UpgradeCardSlot : MonoBehaviour, IDropHandler
 
 		if (oldSlot.tag != "Player")
 		{
-			UpgradeCardSlot beingGraggedSLot = oldSlot.GetComponent<UpgradeCardSlot>();
+			UpgradeCardSlot beingDraggedSlot = oldSlot.GetComponent<UpgradeCardSlot>();
 
 			// A locked card may only be dropped on slot 1; unlocked cards may go to any slot.
-			if(!beingGraggedSLot.Card.locked || slotNum == 1)  //锁定卡牌只能拖到第一个格子	
+			if(!beingDraggedSlot.Card.locked || slotNum == 1)  //锁定卡牌只能拖到第一个格子	
 			{
 				// change card
 				newItemSelected.transform.SetParent(gameObject.transform);
@@ -78,12 +78,12 @@ public class UpgradeCardSlot : MonoBehaviour, IDropHandler
 				// child at index 0, which slotGrid reads.
 				slotGrid.transform.SetParent(oldSlot);
 				var tmpCard = Card;
-				Card = beingGraggedSLot.Card;// change card on slot
-				beingGraggedSLot.Card = tmpCard;// change card on slot
-				ChangeCardType(beingGraggedSLot);
+				Card = beingDraggedSlot.Card;// change card on slot
+				beingDraggedSlot.Card = tmpCard;// change card on slot
+				ChangeCardType(beingDraggedSlot);
 				// Handlers up the hierarchy receive the card now in this slot, then the source
 				// slot number, then this slot number.
-				ExecuteEvents.ExecuteHierarchy<IUpgradeCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(card, beingGraggedSLot.slotNum, slotNum));
+				ExecuteEvents.ExecuteHierarchy<IUpgradeCardHasChanged>(gameObject, null, (x, y) => x.HasChanged(card, beingDraggedSlot.slotNum, slotNum));
 			}		
 		}
 	}
