@@ -14,7 +14,7 @@ public class Player : ModifyableBehaviou {
 	/// The order matches the direction codes in onGoing: 0 is down and they go round clockwise to
 	/// 7, rightDown.
 	/// </summary>
-	static string[] TRIGRERS = {"down", "leftDown", "left", "leftUp", "up", "rightUp", "right", "rightDown"};
+	static string[] TRIGGERS = {"down", "leftDown", "left", "leftUp", "up", "rightUp", "right", "rightDown"};
 	
 	private RectTransform rectTransform;
 	
@@ -80,7 +80,7 @@ public class Player : ModifyableBehaviou {
 		float nextX = next.x;
 		float nextY = next.y;
 		
-		// Equal waypoints leave the direction at -1, and TRIGRERS[-1] would then throw.
+		// Equal waypoints leave the direction at -1, and TRIGGERS[-1] would then throw.
 		int direction = -1;
 		
 		if(currentX == nextX && currentY > nextY) {
@@ -105,7 +105,7 @@ public class Player : ModifyableBehaviou {
 		// unchanged, so the walk animation restarts.
 		if(direction != currentDirection || !IsMoving || "stop".Equals(currentTrigger)) {
 			currentDirection = direction;
-			SetTrigger(TRIGRERS[direction]);
+			SetTrigger(TRIGGERS[direction]);
 		}
 	}
 	

@@ -50,14 +50,14 @@ public class SmallChatRoom : MonoBehaviour {
 	{
 		GameObject go = CreateGameObject();
 
-		SmallChatRoom satChatRoom = go.GetComponent<SmallChatRoom>();
+		SmallChatRoom smallChatRoom = go.GetComponent<SmallChatRoom>();
 		// Used by the open button when pushing the chat scene.
-		satChatRoom.controller = controller;
+		smallChatRoom.controller = controller;
 
 		go.transform.SetParent(container.transform);
 		UiUtils.SetPosition(go, new Vector2(0, 0));
 
-		return satChatRoom;
+		return smallChatRoom;
 	}
 
 	private static GameObject CreateGameObject()
