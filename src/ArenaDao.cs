@@ -246,7 +246,7 @@ public class ArenaDao
 			rqParams = rqParams,
 			callback = delegate(WebRS webRs) {
 				// Compares against the literal 200 rather than WebRS.STATUS_SUCCESS.
-				if(webRs.StatusCode == 200)
+				if(webRs.StatusCode == WebRS.STATUS_SUCCESS)
 				{
 					var result = JsonConvert.DeserializeObject<LomResponse<GuildArenaUser>>(webRs.Text);
 					

@@ -24,7 +24,7 @@ public class GarrisonDao
 			callback = delegate(WebRS webRs) {
 				// Uses the literal 200 rather than WebRS.STATUS_SUCCESS; on any other code the
 				// callback is not invoked.
-				if(webRs.StatusCode == 200)
+				if(webRs.StatusCode == WebRS.STATUS_SUCCESS)
 				{
 					var result = JsonConvert.DeserializeObject<LomResponse<Building>>(webRs.Text);
 					

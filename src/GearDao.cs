@@ -131,7 +131,7 @@ public class GearDao
             {
                 // On any status other than 200 the callback is never invoked, so callers get no
                 // failure notice.
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Gear> response = JsonConvert.DeserializeObject<LomResponse<Gear>>(webRs.Text);
                     callback(response);
@@ -157,7 +157,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     List<UserGearGrid> response = JsonConvert.DeserializeObject<List<UserGearGrid>>(webRs.Text);
                     callback(response);
@@ -187,7 +187,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     List<UserGearGrid> userGearGrids = JsonConvert.DeserializeObject<List<UserGearGrid>>(webRs.Text);
 
@@ -231,7 +231,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     List<Gear> response = JsonConvert.DeserializeObject<List<Gear>>(webRs.Text);
                     callback(response);
@@ -263,7 +263,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> response = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     // A response status of 0 counts as success; any other status is passed on as
@@ -291,7 +291,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Gear> response = JsonConvert.DeserializeObject<LomResponse<Gear>>(webRs.Text);
                     callback(response);
@@ -317,7 +317,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Gear> response = JsonConvert.DeserializeObject<LomResponse<Gear>>(webRs.Text);
                     callback(response);
@@ -346,7 +346,7 @@ public class GearDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<bool> response = JsonConvert.DeserializeObject<LomResponse<bool>>(webRs.Text);
                     // Only response.status is read; the boolean data in the body is ignored.

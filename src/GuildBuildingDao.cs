@@ -79,7 +79,7 @@ public class GuildBuildingDao
             rqParams = rqParams,
             callback = (WebRS webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Building> response = JsonConvert.DeserializeObject<LomResponse<Building>>(webRs.Text);
                     // Passes only the data part on, so the caller cannot see the response status

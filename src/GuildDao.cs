@@ -28,7 +28,7 @@ public class GuildDao
         // Updates the shared session before calling the caller, so the caller's callback sees
         // guild and isGuildAdmin already set.
         webTransaction.callback = (WebRS webRs) => {
-            if (webRs.StatusCode == 200)
+            if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
             {
                 LomResponse<Guild> lomRes = JsonConvert.DeserializeObject<LomResponse<Guild>>(webRs.Text);
                 GameUserSession sessionInstance = GameUserSession.Instance;
@@ -108,7 +108,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<GuildArenaUser> resp = JsonConvert.DeserializeObject<LomResponse<GuildArenaUser>>(webRs.Text);
                     callback(resp);
@@ -130,7 +130,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<GuildArenaUser> resp = JsonConvert.DeserializeObject<LomResponse<GuildArenaUser>>(webRs.Text);
                     callback(resp);
@@ -155,7 +155,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<User> resp = JsonConvert.DeserializeObject<LomResponse<User>>(webRs.Text);
                     callback(resp.status);
@@ -185,7 +185,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<User> resp = JsonConvert.DeserializeObject<LomResponse<User>>(webRs.Text);
                     callback(resp);
@@ -205,7 +205,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     // Parsed directly as GuildStoreroom with no LomResponse wrapper, unlike most
                     // replies here.
@@ -231,7 +231,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<List<GuildMemberApplication>> resp = JsonConvert.DeserializeObject<LomResponse<List<GuildMemberApplication>>>(webRs.Text);
                     List<GuildMemberApplication> list = resp.data;
@@ -261,7 +261,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<User> resp = JsonConvert.DeserializeObject<LomResponse<User>>(webRs.Text);
                     callback(resp);
@@ -285,7 +285,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);
@@ -307,7 +307,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);
@@ -355,7 +355,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Bid> resp = JsonConvert.DeserializeObject<LomResponse<Bid>>(webRs.Text);
                     callback(resp);
@@ -377,7 +377,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);
@@ -397,7 +397,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     // A status of exactly 1 means voted. Any other status is reported as false.
@@ -420,7 +420,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);
@@ -442,7 +442,7 @@ public class GuildDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<User> resp = JsonConvert.DeserializeObject<LomResponse<User>>(webRs.Text);
                     callback(resp);

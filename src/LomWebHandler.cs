@@ -47,14 +47,14 @@ public class LomWebHandler
         WebTransaction webTransaction = webQueue.Dequeue();
         controller.StartCoroutine(GetText(webTransaction.webRQ, webTransaction.rqParams, delegate (WebRS webRs) {
             int status = webRs.StatusCode;
-            if (status == 200) {
+            if (status == WebRS.STATUS_SUCCESS) {
                 webTransaction.callback(webRs);
                 if (webQueue.Count > 0) {
                     handleWebTransactionQueue(controller, webQueue, finishCallback);
                 } else if (finishCallback != null) {
                     finishCallback();
                 }
-            } else if (status == 401) {
+            } else if (status == WebRS.STATUS_SESSION_EXPIRED) {
                 LomAlert.Show(controller, "会话已过期，请重新登录!", delegate {
                     LomSceneManager.restartGame();
                 }, true);
@@ -91,9 +91,9 @@ public class LomWebHandler
             controller.Resume();
             HideLoading();
             int status = webRs.StatusCode;
-            if (status == 200) {
+            if (status == WebRS.STATUS_SUCCESS) {
                 webTransaction.callback(webRs);
-            } else if (status == 401) {
+            } else if (status == WebRS.STATUS_SESSION_EXPIRED) {
                 LomAlert.Show(controller, "会话已过期，请重新登录!", delegate {
                     LomSceneManager.restartGame();
                 }, true);
@@ -116,8 +116,8 @@ public class LomWebHandler
             // failure.
             webTransaction.callback(webRs);
             int status = webRs.StatusCode;
-            if (status == 200) {
-            } else if (status == 401) {
+            if (status == WebRS.STATUS_SUCCESS) {
+            } else if (status == WebRS.STATUS_SESSION_EXPIRED) {
                 LomAlert.Show(controller, "会话已过期，请重新登录!", delegate {
                     LomSceneManager.restartGame();
                 }, true);

@@ -151,7 +151,7 @@ public class MailDao
             {
                 // This is the only mail callback that checks for 200. On failure the caller is
                 // never called.
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     MailUnreadCounts counts = JsonConvert.DeserializeObject<MailUnreadCounts>(webRs.Text);
                     callback(counts);

@@ -26,7 +26,7 @@ public class MarketplaceDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     // Parsed as Marketplace but handed on as Building, so the callback type is the
                     // wider one.
@@ -57,7 +57,7 @@ public class MarketplaceDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);
@@ -82,7 +82,7 @@ public class MarketplaceDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<int> resp = JsonConvert.DeserializeObject<LomResponse<int>>(webRs.Text);
                     callback(resp);

@@ -32,7 +32,7 @@ public class MercenaryDao
                 // status, status is forced to -1, and a null parse result is replaced by an empty
                 // response first.
                 LomResponse<MercenaryCampGrid> resp = JsonConvert.DeserializeObject<LomResponse<MercenaryCampGrid>>(webRs.Text);
-                if (webRs.StatusCode != 200)
+                if (webRs.StatusCode != WebRS.STATUS_SUCCESS)
                 {
                     if (resp == null)
                     {
@@ -58,7 +58,7 @@ public class MercenaryDao
             rqParams = rqParams,
             callback = (webRs) =>
             {
-                if (webRs.StatusCode == 200)
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<Card> resp = JsonConvert.DeserializeObject<LomResponse<Card>>(webRs.Text);
                     GameUserSession session = GameUserSession.Instance;

@@ -462,12 +462,12 @@ public class ScrollZone : MonoBehaviour
 			// fetch.
 			Interlocked.Exchange(ref fetchingDataAmount, 0);
 			// 401 restarts the game after the alert. -3 and every other code only alert.
-			if(code == 200)
+			if(code == WebRS.STATUS_SUCCESS)
 			{							
 				populateList(rs.Text);	
 				showLoading(false);
 			}
-			else if(code == 401)
+			else if(code == WebRS.STATUS_SESSION_EXPIRED)
 			{
 				showLoading(false);
 				LomAlert.Show(this.controller, "会话已过期，请重新登录!", delegate {
