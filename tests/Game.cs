@@ -181,5 +181,12 @@ public static class Game
         }
     }
 
+    /// <summary>What the game's crash log holds: the errors and exceptions logged since the start.</summary>
+    public static string CrashLog()
+    {
+        string file = Path.Combine(UnityEngine.Application.persistentDataPath, "crashLog.txt");
+        return File.Exists(file) ? File.ReadAllText(file) : "";
+    }
+
     public static int Count(string text, string part) => text.Split(part).Length - 1;
 }

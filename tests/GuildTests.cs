@@ -551,7 +551,8 @@ public class GuildTests
     {
         Town(TOWN, Game.Data(TOWN, "\"warInfo\": null", "\"warInfo\": {\"warId\": 7, \"participantStatus\": 0, \"time\": 6}"),
             "war/list-battles.json", Game.Data("war/list-battles.json", "\"time\": 20", "\"time\": 1"),
-            "war/next-battle.replayId=903.json", Game.Data("war/next-battle.replayId=903.json", "\"time\": 20", "\"time\": 1"));
+            "war/next-battle.replayId=903.json", Game.Data("war/next-battle.replayId=903.json", "\"time\": 20", "\"time\": 1"),
+            "war/next-battle.json", "{\"status\": 2, \"data\": null}");
         Assert.Contains("战争开始倒计时：00:00:0", Screen);
         // the special buildings are closed during a war
         Click("Marketplace2", "公会正处于战争中，暂时无法使用!");
@@ -563,7 +564,15 @@ public class GuildTests
         Game.Received("GET /war/get?id=7");
         Has(screen, "attackerText  \"苍穹之翼，铁血公会\"", "defenderText  \"暗影议会，星辰联盟\"");
         Game.WaitFor("[button \"林风\"]");
-        // 4 against 5 at first; 902 lost and 901 won, then 903 and 904 won
+        // 4 against 5 at first; 902 lost and 901 won, then 903 and 904 won; 904 is counted once
+        // while the server has no next battle ready yet (status 2) and is asked again
+        // (the war's countdowns run on the clock)
+        Host.Speed = 1;
+        Game.Received("GET /war/next-battle?id=7&replayId=904");
+        Game.Received("GET /war/next-battle?id=7&replayId=904", 2);
+        Host.Speed = 4;
+        Has(Screen, "leftAmountText  \"3\"", "rightAmountText  \"2\"");
+        Game.Answer("war/next-battle.json", "{\"status\": 1, \"data\": null}");
         screen = Game.WaitFor("公会苍穹之翼取得了战争的最后胜利！");
         Has(screen, "[button \"王小二\"]", "leftAmountText  \"3\"", "rightAmountText  \"2\"");
         Game.Received("GET /war/next-battle?id=7&replayId=904");

@@ -124,6 +124,14 @@ public class QuestTests
         Game.WaitFor("BattleButton(Clone)  [button \"\"]");
         screen = Game.WaitFor("PreBattleSceneController/rightHpText  \"1880\"");
         Assert.Contains("PreBattleSceneController/rightPlayerNameText  \"黑骑士\"", screen);
+        // the server fails: its error is alerted and the face-off stays, to fight again
+        Game.Answer("quest/attack.json", "服务器错误");
+        Game.Run("click BattleButton(Clone)");
+        Game.WaitFor("服务器错误!");
+        Game.Run("click AlertSceneController/confirmButton");
+        Assert.Contains("BattleButton(Clone)  [button \"\"]", Game.WaitUntilGone("AlertSceneController"));
+        Assert.Equal("", Game.CrashLog());
+        Game.Answer("quest/attack.json", Game.Data("quest/attack.json"));
         Game.Run("click BattleButton(Clone)");
         Game.WaitFor("BattleSceneController/skipButton  [button \"\"]");
         Game.Run("click skipButton");

@@ -90,6 +90,12 @@ public class StoreTests
         // no card received: the deck is full
         Game.Run("click cardRow2/提取");
         Assert.Contains("cardRow2/normalText(Clone)  \"× 3\"", Alert("你的卡组已满！"));
+        // the server fails: its error is alerted, and nothing else
+        Game.Answer("user-storeroom/receive-card.json", "服务器错误");
+        Game.Run("click cardRow2/提取");
+        Assert.Contains("cardRow2/normalText(Clone)  \"× 3\"", Alert("服务器错误!"));
+        Assert.Equal(deck + 2, Session.cardsData[QuestMode.Main].Count);
+        Assert.Equal("", Game.CrashLog());
     }
 
     [Fact]
