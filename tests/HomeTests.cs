@@ -13,7 +13,7 @@ using Xunit;
 public class HomeTests
 {
     static string TaskAnswer(int status) =>
-        "{\"status\":0,\"data\":{\"status\":" + status + ",\"questStory\":{\"id\":3,\"storyScenes\":[{\"title\":\"调查北方森林里的狼群\",\"x\":5,\"y\":6,\"dialogs\":[]}]}}}";
+        "{\"status\":0,\"data\":{\"status\":" + status + ",\"questStory\":{\"id\":3,\"storyScenes\":[{\"title\":\"调查北方森林里的狼群\",\"map\":{\"id\":1},\"x\":5,\"y\":6,\"dialogs\":[]}]}}}";
 
     // From the main screen, once its gears have loaded.
     static string OpenPlayerInfo()
