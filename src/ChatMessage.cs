@@ -31,7 +31,7 @@ public class ChatMessage : IEquatable<ChatMessage>
 
     public bool Equals(ChatMessage t)
     {
-        // USER-2147: equals判断栏目：对比发言时间是否在30秒以内。
+        // equals判断栏目：对比发言时间是否在30秒以内。
         return sender.Equals(t.sender) && content.Equals(t.content) && Math.Abs(DateUtils.diff(date, t.date).Seconds) < 30;
     }
 }

@@ -49,7 +49,7 @@ public class WarDao
             callback = delegate (WebRS webRs)
             {
                 // A non-200 response is dropped without calling back.
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<War> lomResponse = JsonConvert.DeserializeObject<LomResponse<War>>(webRs.Text);
                     callback(lomResponse);
@@ -73,7 +73,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<War> lomResponse = JsonConvert.DeserializeObject<LomResponse<War>>(webRs.Text);
                     callback(lomResponse);
@@ -97,7 +97,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<War> lomResponse = JsonConvert.DeserializeObject<LomResponse<War>>(webRs.Text);
                     callback(lomResponse);
@@ -132,7 +132,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<WarAlly> lomResponse = JsonConvert.DeserializeObject<LomResponse<WarAlly>>(webRs.Text);
                     callback(lomResponse);
@@ -159,7 +159,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<WarAlly> lomResponse = JsonConvert.DeserializeObject<LomResponse<WarAlly>>(webRs.Text);
                     callback(lomResponse);
@@ -186,7 +186,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<WarAlly> lomResponse = JsonConvert.DeserializeObject<LomResponse<WarAlly>>(webRs.Text);
                     callback(lomResponse);
@@ -215,7 +215,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<BattleReplay> lomResponse = JsonConvert.DeserializeObject<LomResponse<BattleReplay>>(webRs.Text);
 
@@ -261,7 +261,7 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<BattleReplay> lomResponse = JsonConvert.DeserializeObject<LomResponse<BattleReplay>>(webRs.Text);
                     callback(lomResponse);
@@ -285,12 +285,12 @@ public class WarDao
             rqParams = rqParams,
             callback = delegate (WebRS webRs)
             {
-                if (webRs.StatusCode == WebRS.STATUS_SUCCESS) // USER-2634
+                if (webRs.StatusCode == WebRS.STATUS_SUCCESS)
                 {
                     LomResponse<List<BattleReplay>> lomResponse = JsonConvert.DeserializeObject<LomResponse<List<BattleReplay>>>(webRs.Text);
                     callback(lomResponse);
                 }
-                else // USER-2634
+                else
                 {
                     // On failure a response with status -1 and default data is built, so the
                     // caller is always called back.
