@@ -181,12 +181,10 @@ public static class Game
         }
     }
 
-    /// <summary>What the game's crash log holds: the errors and exceptions logged since the start.</summary>
-    public static string CrashLog()
-    {
-        string file = Path.Combine(UnityEngine.Application.persistentDataPath, "crashLog.txt");
-        return File.Exists(file) ? File.ReadAllText(file) : "";
-    }
+    /// <summary>The game's crash log: the errors and exceptions logged since the start, until it sends them.</summary>
+    public static string CrashLogFile => Path.Combine(UnityEngine.Application.persistentDataPath, "crashLog.txt");
+
+    public static string CrashLog() => File.Exists(CrashLogFile) ? File.ReadAllText(CrashLogFile) : "";
 
     public static int Count(string text, string part) => text.Split(part).Length - 1;
 }

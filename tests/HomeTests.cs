@@ -300,7 +300,7 @@ public class HomeTests
         Game.Start();
         Game.WaitFor("网络错误!");
         Debug.LogError("测试崩溃");
-        string crashLog = Path.Combine(Application.persistentDataPath, "crashLog.txt");
+        string crashLog = Game.CrashLogFile;
         Assert.Contains("测试崩溃", File.ReadAllText(crashLog));
         Assert.DoesNotContain("/report/crash", Game.Requests);
         Play.Start("127.0.0.1:" + Game.Port);
