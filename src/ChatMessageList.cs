@@ -17,8 +17,8 @@ public class ChatMessageList : SortedList<ChatMessage, ChatMessage>
     {
         lock (syncObject)
         {
-            // SortedList finds keys through the comparer, so a message with the same date as an
-            // existing one counts as present whatever its sender or content.
+            // SortedList finds keys through the comparer, so a message with the same date, sender
+            // and content as an existing one counts as present.
             if (!ContainsKey(chatMessage))
             {
                 Add(chatMessage, chatMessage);
@@ -36,8 +36,17 @@ public class ChatMessageList : SortedList<ChatMessage, ChatMessage>
         public int Compare(ChatMessage m1, ChatMessage m2)
         {
             // Arguments are reversed so later dates sort first, and RemoveAt(Count - 1) drops the
-            // oldest.
-            return m2.date.CompareTo(m1.date);
+            // oldest. Messages of the same date are told apart by sender, then content.
+            int result = m2.date.CompareTo(m1.date);
+            if (result == 0)
+            {
+                result = string.CompareOrdinal(m1.sender, m2.sender);
+            }
+            if (result == 0)
+            {
+                result = string.CompareOrdinal(m1.content, m2.content);
+            }
+            return result;
         }
     }
 }

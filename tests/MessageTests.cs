@@ -326,6 +326,15 @@ public class MessageTests
     }
 
     [Fact]
+    public void TwoPlayersLinesOfTheSameMomentBothShow()
+    {
+        Home("chat/history.json", "[{\"date\": 1797192000000, \"sender\": \"苏晴\", \"content\": \"集合！\"}, {\"date\": 1797192000000, \"sender\": \"老王\", \"content\": \"来了\"}]");
+        Game.Do("click openButton");
+        string screen = Game.WaitFor("contentText  \"来了\"");
+        Assert.Contains("contentText  \"集合！\"", screen);
+    }
+
+    [Fact]
     public void AnotherPlayersLineArrivesAndADroppedChatReconnectsOnResume()
     {
         Home();
