@@ -1310,6 +1310,12 @@ public class QuestSceneController : BaseSceneController
             StoryScene storyScene = storyScenes[0];
             if (storyScene.map.id == lomMap.id)
             {
+                // The flag is missing when the task was not started at load or its scene was on
+                // another map.
+                if (taskFlag == null)
+                {
+                    createTaskFlag();
+                }
                 float x = lomTMXLayer.getTileX(storyScene.x) + 0.5f * TmxConstant.TILE_WIDTH;
                 float y = lomTMXLayer.getTileY(storyScene.y) + 0.5f * TmxConstant.TILE_HEIGHT;
                 RectTransform taskFlagTransform = taskFlag.GetComponent<RectTransform>();
