@@ -140,11 +140,14 @@ public class GearSprite : MonoBehaviour
                             // Another user's gear is never offered for recycling.
                             data.Add("recyclable", false);
 
-                            // Unlike the self branch, this callback ignores isMade and always
-                            // invokes recycleCallback.
+                            // As in the self branch, recycleCallback is invoked only when the
+                            // detail scene reports true.
                             Action<bool> callback = (isMade) =>
                             {
-                                recycleCallback.Invoke(this);
+                                if (isMade)
+                                {
+                                    recycleCallback.Invoke(this);
+                                }
                             };
                             
                             data.Add("recycleCallback", callback);
